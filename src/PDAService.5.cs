@@ -13,9 +13,8 @@ namespace com.garravik
     /// a single list entry, so the statements in a batch run together in the order they are
     /// appended.
     /// </summary>
-    public class PDAService
+    public partial class PDAService
     {
-        private IDatabase _database;
         public DataTable GetPartForPerson(string boxNo)
         {
             Hashtable htb = new Hashtable(1);

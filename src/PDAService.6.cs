@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using Utility.Excel;
 using System.Collections.Generic;
 using DataAccessLayer;
 

@@ -11,13 +11,12 @@ using DataAccessLayer;
 
 namespace com.garravik
 {
-    public class PDAService
+    public partial class PDAService
     {
         //PDA 拣货入库确认
-        public static readonly string INI_FILE_NAME = AppDomain.CurrentDomain.BaseDirectory + "\\ObjectSetting.ini";
-        private static string BarTenderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"App_Data\Bartend\bartend.exe");
-        private static string LabelPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"App_Data\LabelFile");
-        private IDatabase _database;
+        public static readonly string INI_FILE_NAME = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ObjectSetting.ini");
+        private static string BarTenderPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "Bartend", "bartend.exe");
+        private static string LabelPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "LabelFile");
         private static object _lock_print_object = new object();
 
         //转义SQL字符串中的单引号

@@ -207,8 +207,8 @@ namespace com.garravik
         {
             try
             {
-                string baseDir = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Update\"));
-                string file = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Update\" + fileName));
+                string baseDir = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Update") + System.IO.Path.DirectorySeparatorChar);
+                string file = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Update", fileName));
                 if (!file.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                     return null;
                 return file;

@@ -1,0 +1,9 @@
+namespace com.garravik
+{
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}
