@@ -835,7 +835,7 @@ namespace com.garravik
 
                     sbSQL.Remove(0, sbSQL.Length);
                     sbSQL.Append("insert into sys_stock(order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date,part_id,");
-                    sbSQL.Append("carton_no,lot_no,qty,snp_qty,plan_qty,group_no,locate_id,factory_id,prd_lot_no,ship_no,version_no,sta_order_no,status) ");
+                    sbSQL.Append("carton_no,lot_no,qty,snp_qty,plan_qty,group_no,locate_id,factory_id,status) ");
                     sbSQL.Append("values(@order_no,@weekly_order_no,@type_id,@buy_no,@vendor_id,@se_date,@part_id,@carton_no,@lot_no,@qty,@snp_qty,@plan_qty,");
                     sbSQL.Append("@group_no,@locate_id,@factory_id,'DJ')");
                     ht = new Hashtable(2);

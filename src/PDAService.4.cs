@@ -712,9 +712,10 @@ namespace com.garravik
         }
         public DataTable GetStockDateByLocate(string locate)
         {
-
-            // Always returns an empty table with no columns.
-            return new DataTable();
+            Hashtable ht = new Hashtable(1);
+            ht.Add("@locate", locate);
+            string strSql = "select p.part_no,s.carton_no,s.lot_no,s.qty from sys_stock as s left join sys_part as p on s.part_id = p.part_id where s.locate_id = @locate and s.enabled = 'Y'";
+            return _database.GetDataTable(strSql, ht);
         }
         public string GetLocateByBoxNo(string boxNo)
         {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using Microsoft.Data.SqlClient;
 using SqlServerStandIn;
 using Xunit;
 
@@ -28,6 +30,18 @@ namespace PDAService.Tests
         public void Dispose()
         {
             _server.Stop();
+        }
+
+        // Reads the database's state as the tests check it, on the service's own connection string.
+        public static DataTable Query(string sql)
+        {
+            string conn = Utility.DESEncrypt.DesDecrypt(Utility.IniFileReader.ReadKey(com.garravik.PDAService.INI_FILE_NAME, "DBConnStrings", "MSSql"));
+            using (SqlDataAdapter adapter = new SqlDataAdapter(sql, conn))
+            {
+                DataTable table = new DataTable();
+                adapter.Fill(table);
+                return table;
+            }
         }
     }
 
