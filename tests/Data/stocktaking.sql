@@ -1,0 +1,43 @@
+-- Data for StocktakingTests: keys ST-*, ids 92xx, factory 9200. Warehouse 9201 has one location of
+-- a counted type (SH), 9202 has two (SH, ZT).
+INSERT INTO sys_emp (emp_id, emp_no, emp_name, passwd, factory_id, enabled) VALUES (9201, 'st_u', 'Stock User', '', 9200, 'Y')
+INSERT INTO sys_warehouse (warehouse_id, warehouse_name, factory_id) VALUES (9201, 'ST-W1', 9200)
+INSERT INTO sys_warehouse (warehouse_id, warehouse_name, factory_id) VALUES (9202, 'ST-W2', 9200)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9201, 'ST-L1', 'SH', 9201)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9202, 'ST-L2', 'A', 9201)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9203, 'ST-L3', 'SH', 9202)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9204, 'ST-L4', 'ZT', 9202)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9205, 'ST-L5', 'A', 9201)
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id) VALUES (9206, 'ST-L6', 'A', 9202)
+INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9201, 'ST-P1', 'Bolt', 20)
+INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9202, 'ST-P2', 'Nut', 50)
+INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9203, 'ST-P1-9', 'Bolt M9', 20)
+GO
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9201, 'ST-C1', 'L1', 10, 'E', 9201, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9201, 'ST-C2', 'L1', 7, 'E', 9201, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9201, 'ST-C3', 'L1', 5, 'E', 9202, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9201, 'ST-C4', 'L1', 12, 'E', 9202, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9202, 'ST-C5', 'L2', 4, 'E', 9205, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9202, 'ST-C6', 'L2', 6, 'E', 9205, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9202, 'ST-C7', 'L2', 2, 'E', 9203, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9201, 'ST-C8', 'L1', 9, 'E', 9203, 9200, 'Y')
+INSERT INTO sys_stock (part_id, carton_no, lot_no, qty, status, locate_id, factory_id, enabled) VALUES (9202, 'ST-C9', 'L2', 3, 'E', 9204, 9200, 'N')
+GO
+-- Orders of factory 9200: O1, O2 and O4 are open (status 2), O3 is not (status 0). O5 and O6 have
+-- sub and detail rows only.
+INSERT INTO g_Checking_listMain (order_no, factory_id, warehouse_id, chk_type, chk_date, status, create_ymd, create_hms) VALUES ('ST-O1', 9200, 9201, '4', '2024-01-05', 2, '2024-01-02', '08:00:00')
+INSERT INTO g_Checking_listMain (order_no, factory_id, warehouse_id, chk_type, chk_date, status, create_ymd, create_hms) VALUES ('ST-O2', 9200, 9201, '0', '2024-01-05', 2, '2024-01-01', '09:00:00')
+INSERT INTO g_Checking_listMain (order_no, factory_id, warehouse_id, chk_type, chk_date, status, create_ymd, create_hms) VALUES ('ST-O3', 9200, 9202, '2', '2024-01-05', 0, '2024-01-01', '07:00:00')
+INSERT INTO g_Checking_listMain (order_no, factory_id, warehouse_id, chk_type, chk_date, status, create_ymd, create_hms) VALUES ('ST-O4', 9200, 9201, '1', '2024-01-05', 2, '2024-01-02', '09:00:00')
+INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O1', 1, 9201, 9201, 17, 0)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O1', 9201, 9201, 9201, 'ST-C1', 10, 0)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O1', 9201, 9201, 9201, 'ST-C2', 7, 0)
+INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O3', 1, 9203, 9202, 2, 2)
+INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O3', 2, 9201, 9201, 17, 0)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O3', 9202, 9203, 9202, 'ST-C7', 2, 2)
+INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O5', 1, 9202, 9201, 17, 12)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O5', 9201, 9202, 9201, 'ST-C3', 5, 0)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O5', 9201, 9202, 9201, 'ST-C4', 12, 12)
+INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O6', 7, 9203, 9201, 9, 9)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O6', 9202, 9203, 9201, 'ST-C8', 9, 9)
+GO
