@@ -81,7 +81,7 @@ namespace com.garravik
         // XmlSerializer cannot write a DataTable inside an object[], so an object[] is written item by item.
         static void Write(XmlWriter writer, object value, Type type)
         {
-            if (value is object[] items)
+            if (value is object[] items && type == typeof(object[]))
             {
                 writer.WriteStartElement("ArrayOfAnyType", Ns);
                 foreach (object item in items)
