@@ -1,12 +1,14 @@
 // Part of the stand-in for SQL Server (see Program.cs): the T-SQL half. Batches are parsed with
-// ScriptDom; this class walks their control flow (DECLARE, SET, SELECT @v =, IF, WHILE, BEGIN..END,
+// ScriptDom; this class walks their control flow (DECLARE, SET, SELECT @v =, IF/ELSE, BEGIN..END,
 // RETURN, EXEC, CREATE PROCEDURE/VIEW/TABLE) and runs each plain statement on SQLite after
 // Rewriter has turned it into SQLite's dialect, with parameters and variables bound by name.
+// Procedures are kept as text in the table _tsql_procs of the database file.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Microsoft.Data.Sqlite;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 
@@ -24,9 +26,8 @@ namespace SqlServerStandIn
     {
         public Dictionary<string, Var> Vars = new Dictionary<string, Var>(StringComparer.OrdinalIgnoreCase);
         public string Text;
-        public bool Returned, Break, Continue;
+        public bool Returned;
         public int ReturnValue;
-        public long RowCount;
     }
 
     public sealed class Engine : IDisposable
@@ -34,7 +35,6 @@ namespace SqlServerStandIn
         static readonly ConcurrentDictionary<string, TSqlScript> Parsed = new ConcurrentDictionary<string, TSqlScript>();
         readonly SqliteConnection db;
         int tranCount;
-        bool noCount;
 
         public Engine(string dbFile)
         {
@@ -43,6 +43,7 @@ namespace SqlServerStandIn
             db.CreateFunction<object, object, object>("tsql_add", Add);
             db.CreateFunction<object, object, object, object>("tsql_str", Str);
             db.CreateFunction<object, object>("tsql_num", v => v is string s && s.Trim().Length == 0 ? 0L : v);
+            db.CreateFunction<object, string, object>("tsql_cast", Cast);
             Sql("PRAGMA journal_mode=WAL; PRAGMA busy_timeout=30000; " +
                 "CREATE TABLE IF NOT EXISTS _tsql_procs(name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT)");
         }
@@ -110,7 +111,7 @@ namespace SqlServerStandIn
                     args.Add(new KeyValuePair<string, object>(string.IsNullOrEmpty(p.Key) ? null : (p.Key.StartsWith("@") ? p.Key : "@" + p.Key), ToDb(p.Value)));
             List<Outcome> outs = new List<Outcome>();
             name = name.Substring(name.LastIndexOf('.') + 1).Trim('[', ']');
-            return Checked(() => { Call(name, args, null, outs); return outs; });
+            return Checked(() => { Call(name, args, outs); return outs; });
         }
 
         // ---- statements ----
@@ -120,7 +121,7 @@ namespace SqlServerStandIn
             foreach (TSqlStatement st in list)
             {
                 Run(st, f, o);
-                if (f.Returned || f.Break || f.Continue) return;
+                if (f.Returned) return;
             }
         }
 
@@ -152,29 +153,12 @@ namespace SqlServerStandIn
                         Rewriter rw = new Rewriter(this, f);
                         string sql = rw.Statement(st);
                         int n = Command(sql, rw, f).ExecuteNonQuery();
-                        f.RowCount = n;
-                        if (!noCount)
-                            o.Add(new RowCount { Count = n, CurCmd = (ushort)(st is InsertStatement ? 0xC3 : st is DeleteStatement ? 0xC4 : 0xC5) });
+                        o.Add(new RowCount { Count = n, CurCmd = (ushort)(st is InsertStatement ? 0xC3 : st is DeleteStatement ? 0xC4 : 0xC5) });
                     }
                     break;
                 case IfStatement s:
                     if (Cond(s.Predicate, f)) Run(s.ThenStatement, f, o);
                     else if (s.ElseStatement != null) Run(s.ElseStatement, f, o);
-                    break;
-                case WhileStatement s:
-                    while (Cond(s.Predicate, f))
-                    {
-                        Run(s.Statement, f, o);
-                        f.Continue = false;
-                        if (f.Break) { f.Break = false; break; }
-                        if (f.Returned) break;
-                    }
-                    break;
-                case BreakStatement _:
-                    f.Break = true;
-                    break;
-                case ContinueStatement _:
-                    f.Continue = true;
                     break;
                 case BeginEndBlockStatement s:
                     RunList(s.StatementList.Statements, f, o);
@@ -186,53 +170,23 @@ namespace SqlServerStandIn
                 case ExecuteStatement s:
                     Exec(s, f, o);
                     break;
-                case ProcedureStatementBody s:
+                case CreateProcedureStatement s:
                     {
+                        // Kept as its text in _tsql_procs; EXEC parses and runs it.
                         string text = f.Text.Substring(s.StartOffset, s.FragmentLength);
-                        if (s is CreateProcedureStatement && ProcText(s.ProcedureReference.Name.BaseIdentifier.Value) != null)
+                        if (ProcText(s.ProcedureReference.Name.BaseIdentifier.Value) != null)
                             throw new SqlError(2714, "There is already an object named '" + s.ProcedureReference.Name.BaseIdentifier.Value + "' in the database.");
-                        SqliteCommand c = Command("INSERT OR REPLACE INTO _tsql_procs(name, body) VALUES (@n, @b)", null, f);
+                        SqliteCommand c = Command("INSERT INTO _tsql_procs(name, body) VALUES (@n, @b)", null, f);
                         c.Parameters.AddWithValue("@n", s.ProcedureReference.Name.BaseIdentifier.Value);
                         c.Parameters.AddWithValue("@b", text);
                         c.ExecuteNonQuery();
                     }
                     break;
-                case ViewStatementBody s:
-                    {
-                        Rewriter rw = new Rewriter(this, f);
-                        string sql = rw.Statement(st);
-                        if (!(s is CreateViewStatement)) Sql("DROP VIEW IF EXISTS [" + s.SchemaObjectName.BaseIdentifier.Value + "]");
-                        Sql(sql);
-                    }
-                    break;
+                case CreateViewStatement _:
                 case CreateTableStatement _:
-                case CreateIndexStatement _:
-                case DropObjectsStatement _:
                     {
                         Rewriter rw = new Rewriter(this, f);
                         Command(rw.Statement(st), rw, f).ExecuteNonQuery();
-                    }
-                    break;
-                case PredicateSetStatement s:
-                    if ((s.Options & SetOptions.NoCount) != 0) noCount = s.IsOn;
-                    break;
-                case BeginTransactionStatement _:
-                    BeginTransaction();
-                    break;
-                case CommitTransactionStatement _:
-                    Commit();
-                    break;
-                case RollbackTransactionStatement _:
-                    if (tranCount == 0) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-                    Rollback();
-                    break;
-                case PrintStatement _:
-                case UseStatement _:
-                    break;
-                case RaiseErrorStatement s:
-                    {
-                        object sev = Eval(s.SecondParameter, f);
-                        if (Convert.ToInt64(sev) > 10) throw new SqlError(50000, Convert.ToString(Eval(s.FirstParameter, f), CultureInfo.InvariantCulture));
                     }
                     break;
                 default:
@@ -258,7 +212,6 @@ namespace SqlServerStandIn
                             v.Value = Coerce(r.IsDBNull(i) ? null : r.GetValue(i), v.Type);
                         }
                     }
-                    f.RowCount = n;
                     return;
                 }
                 RowSet rs = new RowSet();
@@ -275,7 +228,6 @@ namespace SqlServerStandIn
                     rs.Rows.Add(row);
                 }
                 for (int i = 0; i < rs.Columns.Count; i++) rs.Columns[i].Kind = Kind(rs.Rows, i, decl[i]);
-                f.RowCount = rs.Rows.Count;
                 o.Add(rs);
             }
         }
@@ -319,66 +271,32 @@ namespace SqlServerStandIn
             if (pr == null || pr.ProcedureReference.ProcedureReference == null)
                 throw new SqlError(40000, "Only EXEC of a stored procedure by name is supported.");
             List<KeyValuePair<string, object>> args = new List<KeyValuePair<string, object>>();
-            Dictionary<string, string> outputs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (ExecuteParameter p in pr.Parameters)
-            {
-                string name = p.Variable == null ? null : p.Variable.Name;
-                args.Add(new KeyValuePair<string, object>(name, Eval(p.ParameterValue, f)));
-                if (p.IsOutput && p.ParameterValue is VariableReference vr) outputs[name ?? "#" + (args.Count - 1)] = vr.Name;
-            }
-            Frame pf = Call(pr.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value, args, outputs.Count > 0 ? outputs : null, o);
-            foreach (KeyValuePair<string, string> kv in outputs)
-            {
-                Var target = Variable(f, kv.Value);
-                target.Value = Coerce(pf.Vars[kv.Key].Value, target.Type);
-            }
-            if (s.ExecuteSpecification.Variable != null) Variable(f, s.ExecuteSpecification.Variable.Name).Value = (long)pf.ReturnValue;
-            f.RowCount = pf.RowCount;
+                args.Add(new KeyValuePair<string, object>(p.Variable == null ? null : p.Variable.Name, Eval(p.ParameterValue, f)));
+            Call(pr.ProcedureReference.ProcedureReference.Name.BaseIdentifier.Value, args, o);
         }
 
-        // Runs a stored procedure; outputs maps positional keys ("#i") to parameter names on return.
-        Frame Call(string name, List<KeyValuePair<string, object>> args, Dictionary<string, string> outputs, List<Outcome> o)
+        // Runs a stored procedure: arguments by name ("@x") or, with a null name, by position.
+        void Call(string name, List<KeyValuePair<string, object>> args, List<Outcome> o)
         {
             string text = ProcText(name);
             if (text == null) throw new SqlError(2812, "Could not find stored procedure '" + name + "'.");
-            ProcedureStatementBody proc = null;
-            foreach (TSqlBatch b in Parse(text).Batches)
-                foreach (TSqlStatement st in b.Statements)
-                    if (st is ProcedureStatementBody p) proc = p;
+            CreateProcedureStatement proc = (CreateProcedureStatement)Parse(text).Batches[0].Statements[0];
+            if (args.Count(a => a.Key == null) > proc.Parameters.Count)
+                throw new SqlError(8144, "Procedure or function " + name + " has too many arguments specified.");
             Frame pf = new Frame { Text = text };
-            int pos = 0;
-            foreach (KeyValuePair<string, object> a in args)
-                if (a.Key == null && pos++ >= proc.Parameters.Count)
-                    throw new SqlError(8144, "Procedure or function " + name + " has too many arguments specified.");
             for (int i = 0; i < proc.Parameters.Count; i++)
             {
                 ProcedureParameter pp = proc.Parameters[i];
                 string pn = pp.VariableName.Value;
-                bool found = false;
-                object value = null;
-                int k = 0;
-                foreach (KeyValuePair<string, object> a in args)
-                {
-                    if (a.Key == null ? k++ == i : string.Equals(a.Key, pn, StringComparison.OrdinalIgnoreCase)) { value = a.Value; found = true; break; }
-                }
-                if (!found)
-                {
-                    if (pp.Value == null && pp.Modifier != ParameterModifier.Output)
-                        throw new SqlError(201, "Procedure or function '" + name + "' expects parameter '" + pn + "', which was not supplied.");
-                    if (pp.Value != null) value = Eval(pp.Value, pf);
-                }
-                pf.Vars[pn] = new Var { Type = pp.DataType, Value = Coerce(value, pp.DataType) };
-                if (outputs != null && outputs.TryGetValue("#" + i, out string ov) && !outputs.ContainsKey(pn))
-                {
-                    outputs.Remove("#" + i);
-                    outputs[pn] = ov;
-                }
+                int k = args.FindIndex(a => string.Equals(a.Key, pn, StringComparison.OrdinalIgnoreCase));
+                if (k < 0 && i < args.Count && args[i].Key == null) k = i;
+                if (k < 0 && pp.Value == null)
+                    throw new SqlError(201, "Procedure or function '" + name + "' expects parameter '" + pn + "', which was not supplied.");
+                pf.Vars[pn] = new Var { Type = pp.DataType, Value = Coerce(k >= 0 ? args[k].Value : Eval(pp.Value, pf), pp.DataType) };
             }
-            bool saved = noCount;
-            try { RunList(proc.StatementList.Statements, pf, o); }
-            finally { noCount = saved; }
+            RunList(proc.StatementList.Statements, pf, o);
             o.Add(new ReturnStatus { Status = pf.ReturnValue });
-            return pf;
         }
 
         string ProcText(string name)
@@ -428,10 +346,7 @@ namespace SqlServerStandIn
             c.CommandText = sql;
             if (rw != null)
                 foreach (string name in rw.Used)
-                {
-                    object v = name == "@@rowcount" ? f.RowCount : name == "@@trancount" ? (object)(long)tranCount : Variable(f, name).Value;
-                    c.Parameters.AddWithValue(Rewriter.ParamName(name), v ?? DBNull.Value);
-                }
+                    c.Parameters.AddWithValue(Rewriter.ParamName(name), Variable(f, name).Value ?? DBNull.Value);
             return c;
         }
 
@@ -442,7 +357,7 @@ namespace SqlServerStandIn
             Checked(() => c.ExecuteNonQuery());
         }
 
-        // Column names, declared types and the identity column of a table (empty when it is none).
+        // A table's columns: name, declared type, primary key flag ("INTEGER" and "1" mark the identity column).
         internal List<string[]> Columns(string table)
         {
             List<string[]> cols = new List<string[]>();
@@ -524,26 +439,24 @@ namespace SqlServerStandIn
             throw new SqlError(245, "Conversion failed when converting the varchar value '" + s + "' to data type " + type + ".");
         }
 
+        // CAST to int / float / bit as SQL Server does it: '' is 0, other text must be a number.
+        static object Cast(object v, string kind)
+        {
+            if (v == null) return null;
+            v = Number(v, kind == "float" ? "float" : "int");
+            if (kind == "float") return Convert.ToDouble(v, CultureInfo.InvariantCulture);
+            long l = v is double d ? (long)Math.Truncate(d) : (long)v;
+            return kind == "bit" ? (l != 0 ? 1L : 0L) : l;
+        }
+
         // A value as a variable of the given declared type holds it.
         internal static object Coerce(object v, DataTypeReference t)
         {
             if (v == null || !(t is SqlDataTypeReference st)) return v;
-            switch (st.SqlDataTypeOption)
-            {
-                case SqlDataTypeOption.Int: case SqlDataTypeOption.BigInt: case SqlDataTypeOption.SmallInt: case SqlDataTypeOption.TinyInt:
-                    v = Number(v, "int");
-                    return v is double d ? (long)Math.Truncate(d) : v;
-                case SqlDataTypeOption.Bit:
-                    return Convert.ToDouble(Number(v, "bit"), CultureInfo.InvariantCulture) != 0 ? 1L : 0L;
-                case SqlDataTypeOption.Float: case SqlDataTypeOption.Real: case SqlDataTypeOption.Decimal: case SqlDataTypeOption.Numeric:
-                case SqlDataTypeOption.Money: case SqlDataTypeOption.SmallMoney:
-                    return Convert.ToDouble(Number(v, "float"), CultureInfo.InvariantCulture);
-                case SqlDataTypeOption.Char: case SqlDataTypeOption.VarChar: case SqlDataTypeOption.NChar: case SqlDataTypeOption.NVarChar:
-                case SqlDataTypeOption.Text: case SqlDataTypeOption.NText: case SqlDataTypeOption.UniqueIdentifier:
-                    return Str(v, null, Rewriter.Length(st));
-                default:
-                    return v;
-            }
+            string kind = Rewriter.Kind(st.SqlDataTypeOption);
+            if (st.SqlDataTypeOption == SqlDataTypeOption.Bit) kind = "bit";
+            if (kind == "int" || kind == "bigint" || kind == "float" || kind == "bit") return Cast(v, kind);
+            return Rewriter.IsText(st.SqlDataTypeOption) ? Str(v, null, Rewriter.Length(st)) : v;
         }
 
         // SQL Server's + : concatenation when both sides are strings, else arithmetic.
@@ -557,7 +470,7 @@ namespace SqlServerStandIn
             return Convert.ToDouble(a, CultureInfo.InvariantCulture) + Convert.ToDouble(b, CultureInfo.InvariantCulture);
         }
 
-        // CONVERT/CAST to a character type: date styles 112/120/121/23/111/108, then truncation to n.
+        // CONVERT/CAST to a character type: date styles 112 (yyyyMMdd) and 120 (yyyy-MM-dd HH:mm:ss), then truncation to n.
         static object Str(object v, object style, object n)
         {
             if (v == null) return null;
@@ -565,15 +478,9 @@ namespace SqlServerStandIn
             if (style != null && s.Length >= 10 && s[4] == '-' && s[7] == '-'
                 && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d))
             {
-                switch (Convert.ToInt32(style, CultureInfo.InvariantCulture))
-                {
-                    case 112: s = d.ToString("yyyyMMdd", CultureInfo.InvariantCulture); break;
-                    case 120: s = d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); break;
-                    case 121: s = d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture); break;
-                    case 23: s = d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); break;
-                    case 111: s = d.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture); break;
-                    case 108: s = d.ToString("HH:mm:ss", CultureInfo.InvariantCulture); break;
-                }
+                int st = Convert.ToInt32(style, CultureInfo.InvariantCulture);
+                if (st == 112) s = d.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+                if (st == 120) s = d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
             int len = n == null ? int.MaxValue : Convert.ToInt32(n, CultureInfo.InvariantCulture);
             return s.Length > len ? s.Substring(0, len) : s;

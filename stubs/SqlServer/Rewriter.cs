@@ -32,7 +32,7 @@ namespace SqlServerStandIn
 
         public static string ParamName(string name)
         {
-            return "@" + new string(name.TrimStart('@').ToLowerInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray()) + (name.StartsWith("@@") ? "__" : "");
+            return "@" + new string(name.TrimStart('@').ToLowerInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
         }
 
         static string Q(string id) { return "[" + id + "]"; }
@@ -47,13 +47,13 @@ namespace SqlServerStandIn
             return t.Parameters[0] is MaxLiteral ? null : (object)long.Parse(t.Parameters[0].Value);
         }
 
-        static bool IsText(SqlDataTypeOption o)
+        internal static bool IsText(SqlDataTypeOption o)
         {
             return o == SqlDataTypeOption.Char || o == SqlDataTypeOption.VarChar || o == SqlDataTypeOption.NChar || o == SqlDataTypeOption.NVarChar
                 || o == SqlDataTypeOption.Text || o == SqlDataTypeOption.NText || o == SqlDataTypeOption.UniqueIdentifier;
         }
 
-        static string Kind(SqlDataTypeOption o)
+        internal static string Kind(SqlDataTypeOption o)
         {
             switch (o)
             {
@@ -70,70 +70,53 @@ namespace SqlServerStandIn
         {
             switch (st)
             {
-                case SelectStatement s:
-                    if (s.Into != null) return "CREATE TABLE " + Name(s.Into) + " AS " + Query(s.QueryExpression);
-                    return Query(s.QueryExpression, true);
+                case SelectStatement s: return Query(s.QueryExpression, true);
                 case InsertStatement s: return Insert(s.InsertSpecification);
                 case UpdateStatement s: return Update(s.UpdateSpecification);
                 case DeleteStatement s: return Delete(s.DeleteSpecification);
-                case ViewStatementBody s:
+                case CreateViewStatement s:
                     return "CREATE VIEW " + Name(s.SchemaObjectName) + (s.Columns.Count > 0 ? "(" + string.Join(", ", s.Columns.Select(c => Q(c.Value))) + ")" : "")
                         + " AS " + Query(s.SelectStatement.QueryExpression);
                 case CreateTableStatement s: return CreateTable(s);
-                case CreateIndexStatement s:
-                    return "CREATE " + (s.Unique ? "UNIQUE " : "") + "INDEX IF NOT EXISTS " + Q(s.OnName.BaseIdentifier.Value + "_" + s.Name.Value)
-                        + " ON " + Name(s.OnName) + " (" + string.Join(", ", s.Columns.Select(c => Expr(c.Column))) + ")";
-                case DropProcedureStatement s:
-                    return string.Join("; ", s.Objects.Select(o => "DELETE FROM _tsql_procs WHERE name = '" + o.BaseIdentifier.Value.Replace("'", "''") + "'"));
-                case DropObjectsStatement s:
-                    return string.Join("; ", s.Objects.Select(o => "DROP " + (s is DropViewStatement ? "VIEW " : "TABLE ") + (s.IsIfExists ? "IF EXISTS " : "") + Name(o)));
             }
             throw new SqlError(40000, "Statement not supported by this server: " + st.GetType().Name);
         }
 
         // ---- queries ----
 
+        // top: the statement's own select (unnamed expressions get an empty name, as SQL Server gives them).
         // types: the declared types of the columns an INSERT puts this select's values into.
         public string Query(QueryExpression q, bool top = false, List<string> types = null)
         {
-            string order = q.OrderByClause == null ? "" : " ORDER BY " + string.Join(", ",
-                q.OrderByClause.OrderByElements.Select(o => Expr(o.Expression) + (o.SortOrder == SortOrder.Descending ? " DESC" : "")));
-            switch (q)
+            QuerySpecification s = q as QuerySpecification;
+            if (s == null) throw new SqlError(40000, "Query not supported by this server: " + q.GetType().Name);
+            List<string> cols = new List<string>();
+            if (top) Hints = s.SelectElements.Any(e => e is SelectStarExpression) ? null : s.SelectElements.Select(e => Hint((e as SelectScalarExpression)?.Expression)).ToList();
+            foreach (SelectElement e in s.SelectElements)
             {
-                case QueryParenthesisExpression p:
-                    return Query(p.QueryExpression, top) + order;
-                case BinaryQueryExpression b:
-                    return Query(b.FirstQueryExpression, top) + " " + b.BinaryQueryExpressionType.ToString().ToUpperInvariant() + (b.All ? " ALL " : " ")
-                        + Query(b.SecondQueryExpression) + order;
-                case QuerySpecification s:
-                    List<string> cols = new List<string>();
-                    if (top) Hints = s.SelectElements.Any(e => e is SelectStarExpression) ? null : s.SelectElements.Select(e => Hint((e as SelectScalarExpression)?.Expression)).ToList();
-                    foreach (SelectElement e in s.SelectElements)
-                    {
-                        switch (e)
-                        {
-                            case SelectStarExpression star:
-                                cols.Add(star.Qualifier == null ? "*" : Q(star.Qualifier.Identifiers.Last().Value) + ".*");
-                                break;
-                            case SelectScalarExpression sc:
-                                cols.Add(Num(Expr(sc.Expression), types != null && cols.Count < types.Count ? types[cols.Count] : "") + (sc.ColumnName != null ? " AS " + Q(sc.ColumnName.Value)
-                                    : top && !(sc.Expression is ColumnReferenceExpression) ? " AS []" : ""));
-                                break;
-                            case SelectSetVariable sv:
-                                Engine.Variable(frame, sv.Variable.Name);
-                                Assigned.Add(sv.Variable.Name);
-                                cols.Add(Expr(sv.Expression));
-                                break;
-                        }
-                    }
-                    return "SELECT " + (s.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", cols)
-                        + (s.FromClause != null ? " FROM " + From(s.FromClause) : "")
-                        + (s.WhereClause != null ? " WHERE " + Bool(s.WhereClause.SearchCondition) : "")
-                        + (s.GroupByClause != null ? " GROUP BY " + string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g => Expr(((ExpressionGroupingSpecification)g).Expression))) : "")
-                        + (s.HavingClause != null ? " HAVING " + Bool(s.HavingClause.SearchCondition) : "")
-                        + order + (s.TopRowFilter != null ? " LIMIT " + Expr(s.TopRowFilter.Expression) : "");
+                switch (e)
+                {
+                    case SelectStarExpression star:
+                        cols.Add(star.Qualifier == null ? "*" : Q(star.Qualifier.Identifiers.Last().Value) + ".*");
+                        break;
+                    case SelectScalarExpression sc:
+                        cols.Add(Num(Expr(sc.Expression), types != null && cols.Count < types.Count ? types[cols.Count] : "")
+                            + (sc.ColumnName != null ? " AS " + Q(sc.ColumnName.Value) : top && !(sc.Expression is ColumnReferenceExpression) ? " AS []" : ""));
+                        break;
+                    case SelectSetVariable sv:
+                        Engine.Variable(frame, sv.Variable.Name);
+                        Assigned.Add(sv.Variable.Name);
+                        cols.Add(Expr(sv.Expression));
+                        break;
+                }
             }
-            throw new SqlError(40000, "Query not supported by this server: " + q.GetType().Name);
+            return "SELECT " + (s.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", cols)
+                + (s.FromClause != null ? " FROM " + From(s.FromClause) : "")
+                + (s.WhereClause != null ? " WHERE " + Bool(s.WhereClause.SearchCondition) : "")
+                + (s.GroupByClause != null ? " GROUP BY " + string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g => Expr(((ExpressionGroupingSpecification)g).Expression))) : "")
+                + (s.HavingClause != null ? " HAVING " + Bool(s.HavingClause.SearchCondition) : "")
+                + (s.OrderByClause != null ? " ORDER BY " + string.Join(", ", s.OrderByClause.OrderByElements.Select(o => Expr(o.Expression) + (o.SortOrder == SortOrder.Descending ? " DESC" : ""))) : "")
+                + (s.TopRowFilter != null ? " LIMIT " + Expr(s.TopRowFilter.Expression) : "");
         }
 
         static string Hint(ScalarExpression e)
@@ -161,15 +144,11 @@ namespace SqlServerStandIn
                 case NamedTableReference n:
                     return Name(n.SchemaObject) + (n.Alias != null ? " AS " + Q(n.Alias.Value) : "");
                 case QualifiedJoin j:
-                    string kind = j.QualifiedJoinType == QualifiedJoinType.LeftOuter ? " LEFT JOIN " : j.QualifiedJoinType == QualifiedJoinType.RightOuter ? " RIGHT JOIN "
-                        : j.QualifiedJoinType == QualifiedJoinType.FullOuter ? " FULL JOIN " : " INNER JOIN ";
-                    return Table(j.FirstTableReference) + kind + Table(j.SecondTableReference) + " ON " + Bool(j.SearchCondition);
-                case UnqualifiedJoin u when u.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
-                    return Table(u.FirstTableReference) + " CROSS JOIN " + Table(u.SecondTableReference);
+                    if (j.QualifiedJoinType != QualifiedJoinType.Inner && j.QualifiedJoinType != QualifiedJoinType.LeftOuter) break;
+                    return Table(j.FirstTableReference) + (j.QualifiedJoinType == QualifiedJoinType.Inner ? " INNER JOIN " : " LEFT JOIN ")
+                        + Table(j.SecondTableReference) + " ON " + Bool(j.SearchCondition);
                 case QueryDerivedTable d:
                     return "(" + Query(d.QueryExpression) + ")" + (d.Alias != null ? " AS " + Q(d.Alias.Value) : "");
-                case JoinParenthesisTableReference p:
-                    return "(" + Table(p.Join) + ")";
             }
             throw new SqlError(40000, "Table source not supported by this server: " + t.GetType().Name);
         }
@@ -183,8 +162,6 @@ namespace SqlServerStandIn
                     return string.Equals(n.Alias != null ? n.Alias.Value : n.SchemaObject.BaseIdentifier.Value, name, StringComparison.OrdinalIgnoreCase) ? n : null;
                 case JoinTableReference j:
                     return Find(j.FirstTableReference, name) ?? Find(j.SecondTableReference, name);
-                case JoinParenthesisTableReference p:
-                    return Find(p.Join, name);
             }
             return null;
         }
@@ -210,9 +187,6 @@ namespace SqlServerStandIn
             string source;
             switch (s.InsertSource)
             {
-                case ValuesInsertSource v when v.IsDefaultValues:
-                    source = "DEFAULT VALUES";
-                    break;
                 case ValuesInsertSource v:
                     source = "VALUES " + string.Join(", ", v.RowValues.Select(r => "(" + string.Join(", ", r.ColumnValues.Select((x, i) => Num(Expr(x), i < types.Count ? types[i] : ""))) + ")"));
                     break;
@@ -316,18 +290,8 @@ namespace SqlServerStandIn
                 case NullLiteral _: return "NULL";
                 case Literal l: return l.Value;
                 case VariableReference v: return Var(v.Name);
-                case GlobalVariableExpression g:
-                    switch (g.Name.ToLowerInvariant())
-                    {
-                        case "@@identity": return "last_insert_rowid()";
-                        case "@@error": return "0";
-                        case "@@rowcount": case "@@trancount": Used.Add(g.Name.ToLowerInvariant()); return ParamName(g.Name);
-                    }
-                    break;
                 case ParenthesisExpression p: return "(" + Expr(p.Expression) + ")";
-                case UnaryExpression u:
-                    return u.UnaryExpressionType == UnaryExpressionType.Negative ? "(-" + Expr(u.Expression) + ")"
-                        : u.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? "(~" + Expr(u.Expression) + ")" : Expr(u.Expression);
+                case UnaryExpression u when u.UnaryExpressionType == UnaryExpressionType.Negative: return "(-" + Expr(u.Expression) + ")";
                 case BinaryExpression b:
                     string x = Expr(b.FirstExpression), y = Expr(b.SecondExpression);
                     switch (b.BinaryExpressionType)
@@ -336,16 +300,9 @@ namespace SqlServerStandIn
                         case BinaryExpressionType.Subtract: return "(" + x + " - " + y + ")";
                         case BinaryExpressionType.Multiply: return "(" + x + " * " + y + ")";
                         case BinaryExpressionType.Divide: return "(" + x + " / " + y + ")";
-                        case BinaryExpressionType.Modulo: return "(" + x + " % " + y + ")";
-                        case BinaryExpressionType.BitwiseAnd: return "(" + x + " & " + y + ")";
-                        case BinaryExpressionType.BitwiseOr: return "(" + x + " | " + y + ")";
                     }
                     break;
                 case FunctionCall f: return Function(f);
-                case LeftFunctionCall l: return "substr(" + Expr(l.Parameters[0]) + ", 1, " + Expr(l.Parameters[1]) + ")";
-                case RightFunctionCall r:
-                    string n = Expr(r.Parameters[1]);
-                    return "substr(" + Expr(r.Parameters[0]) + ", -(" + n + "), " + n + ")";
                 case CastCall c: return Convert(c.DataType, Expr(c.Parameter), null);
                 case ConvertCall c: return Convert(c.DataType, Expr(c.Parameter), c.Style);
                 case ScalarSubquery q: return "(" + Query(q.QueryExpression) + ")";
@@ -355,10 +312,6 @@ namespace SqlServerStandIn
                 case SimpleCaseExpression c:
                     return "CASE " + Expr(c.InputExpression) + string.Concat(c.WhenClauses.Select(w => " WHEN " + Expr(w.WhenExpression) + " THEN " + Expr(w.ThenExpression)))
                         + (c.ElseExpression != null ? " ELSE " + Expr(c.ElseExpression) : "") + " END";
-                case CoalesceExpression c: return "coalesce(" + string.Join(", ", c.Expressions.Select(Expr)) + ")";
-                case NullIfExpression c: return "nullif(" + Expr(c.FirstExpression) + ", " + Expr(c.SecondExpression) + ")";
-                case IIfCall c: return "CASE WHEN " + Bool(c.Predicate) + " THEN " + Expr(c.ThenExpression) + " ELSE " + Expr(c.ElseExpression) + " END";
-                case ParameterlessCall p when p.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp: return Now;
             }
             throw new SqlError(40000, "Expression not supported by this server: " + e.GetType().Name);
         }
@@ -369,15 +322,10 @@ namespace SqlServerStandIn
             switch (f.FunctionName.Value.ToLowerInvariant())
             {
                 case "isnull": return "ifnull(" + a[0] + ", " + a[1] + ")";
-                case "getdate": case "sysdatetime": return Now;
+                case "getdate": return Now;
                 case "newid": return NewId;
                 case "len": return "length(rtrim(" + a[0] + "))";
                 case "substring": return "substr(" + string.Join(", ", a) + ")";
-                case "charindex": return "instr(lower(" + a[1] + "), lower(" + a[0] + "))";
-                case "scope_identity": return "last_insert_rowid()";
-                case "year": return "CAST(strftime('%Y', " + a[0] + ") AS INTEGER)";
-                case "month": return "CAST(strftime('%m', " + a[0] + ") AS INTEGER)";
-                case "day": return "CAST(strftime('%d', " + a[0] + ") AS INTEGER)";
             }
             return f.FunctionName.Value + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", a) + ")";
         }
@@ -388,13 +336,8 @@ namespace SqlServerStandIn
             if (st == null) return x;
             if (IsText(st.SqlDataTypeOption))
                 return "tsql_str(" + x + ", " + (style != null ? Expr(style) : "NULL") + ", " + (Length(st, 30L) ?? "NULL") + ")";
-            switch (Kind(st.SqlDataTypeOption))
-            {
-                case "int": return st.SqlDataTypeOption == SqlDataTypeOption.Bit ? "(CAST(" + x + " AS INTEGER) <> 0)" : "CAST(" + x + " AS INTEGER)";
-                case "bigint": return "CAST(" + x + " AS INTEGER)";
-                case "float": return "CAST(" + x + " AS REAL)";
-            }
-            return x;
+            string kind = st.SqlDataTypeOption == SqlDataTypeOption.Bit ? "bit" : Kind(st.SqlDataTypeOption);
+            return kind == "text" || kind == "varbinary" ? x : "tsql_cast(" + x + ", '" + kind + "')";
         }
 
         public string Bool(BooleanExpression b)
@@ -422,12 +365,8 @@ namespace SqlServerStandIn
                     return Expr(i.Expression) + (i.NotDefined ? " NOT IN (" : " IN (")
                         + (i.Subquery != null ? Query(i.Subquery.QueryExpression) : string.Join(", ", i.Values.Select(Expr))) + ")";
                 case LikePredicate l:
-                    return Expr(l.FirstExpression) + (l.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(l.SecondExpression)
-                        + (l.EscapeExpression != null ? " ESCAPE " + Expr(l.EscapeExpression) : "");
+                    return Expr(l.FirstExpression) + (l.NotDefined ? " NOT LIKE " : " LIKE ") + Expr(l.SecondExpression);
                 case ExistsPredicate x: return "EXISTS (" + Query(x.Subquery.QueryExpression) + ")";
-                case BooleanTernaryExpression t:
-                    return Expr(t.FirstExpression) + (t.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT BETWEEN " : " BETWEEN ")
-                        + Expr(t.SecondExpression) + " AND " + Expr(t.ThirdExpression);
             }
             throw new SqlError(40000, "Condition not supported by this server: " + b.GetType().Name);
         }
