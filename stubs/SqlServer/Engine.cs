@@ -202,10 +202,8 @@ namespace SqlServerStandIn
             {
                 if (rw.Assigned.Count > 0)
                 {
-                    long n = 0;
                     while (r.Read())
                     {
-                        n++;
                         for (int i = 0; i < rw.Assigned.Count; i++)
                         {
                             Var v = Variable(f, rw.Assigned[i]);

@@ -382,11 +382,6 @@ namespace SqlServerStandIn
                 Answer(() => { throw e; }, true);
                 return;
             }
-            if (name != null)
-            {
-                name = name.Replace("[", "").Replace("]", "");
-                name = name.Substring(name.LastIndexOf('.') + 1);
-            }
             if (procId == 10 || string.Equals(name, "sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 string sql = parameters.Count > 0 ? parameters[0].Value as string : null;
