@@ -457,8 +457,8 @@ namespace com.garravik
         }
 
         /// <summary>
-        /// Custom receipts are only flagged as confirmed. Other receipts first add GRQty to the IB
-        /// line and the PO item, then get flagged. Rows[0] throws if the sure number has no receipt
+        /// Custom receipts are only flagged as confirmed. Otherwise each receipt row of the sure
+        /// number first adds its GRQty to its own IB line and PO item, then all get flagged. Rows[0] throws if the sure number has no receipt
         /// row.
         /// </summary>
         public bool SureReceiveBySureNo(String sureNo, String userNo)
@@ -471,73 +471,77 @@ namespace com.garravik
                 UpdateGoodsReceiveIsSure(sureNo, userNo);
                 return true;
             }
-            //	我们认为GRQty这个字段记录的都是正数
-            double grQty = Convert.ToDouble(rowReceive["GRQty"].ToString());
-            DataTable dtIB = this.GetIBDataByGUID(rowReceive["IBGUID"].ToString());
+            foreach (DataRow row in dtReceive.Rows)
+            {
+                rowReceive = row;
+                //	我们认为GRQty这个字段记录的都是正数
+                double grQty = Convert.ToDouble(rowReceive["GRQty"].ToString());
+                DataTable dtIB = this.GetIBDataByGUID(rowReceive["IBGUID"].ToString());
 
-            if (this.CheckDataValid(dtIB))
-            {
-                //更新国内件的状态
-                Hashtable htIB = new Hashtable();
-                DataRow rowIB = dtIB.Rows[0];
-                double ibDeliveryQty = Convert.ToDouble(rowIB["DeliveryQuantity"].ToString());
-                double ibHRQty = Convert.ToDouble(rowIB["HRQty"].ToString());
-                double ibHrSumQty = grQty + ibHRQty;
-                //	这次接收后，接收的数量 大于实际需要接收的数量
-                if (ibHrSumQty > ibDeliveryQty)
+                if (this.CheckDataValid(dtIB))
                 {
-                    htIB.Add("HRQty", ibDeliveryQty.ToString());
-                    htIB.Add("AcGIDate", DateTime.Now.ToString("yyyy-MM-dd"));
-                    htIB.Add("Status", "900");
-                    htIB.Add("ATACSC", DateTime.Now.ToString("yyyy-MM-dd"));
+                    //更新国内件的状态
+                    Hashtable htIB = new Hashtable();
+                    DataRow rowIB = dtIB.Rows[0];
+                    double ibDeliveryQty = Convert.ToDouble(rowIB["DeliveryQuantity"].ToString());
+                    double ibHRQty = Convert.ToDouble(rowIB["HRQty"].ToString());
+                    double ibHrSumQty = grQty + ibHRQty;
+                    //	这次接收后，接收的数量 大于实际需要接收的数量
+                    if (ibHrSumQty > ibDeliveryQty)
+                    {
+                        htIB.Add("HRQty", ibDeliveryQty.ToString());
+                        htIB.Add("AcGIDate", DateTime.Now.ToString("yyyy-MM-dd"));
+                        htIB.Add("Status", "900");
+                        htIB.Add("ATACSC", DateTime.Now.ToString("yyyy-MM-dd"));
+                    }
+                    else if (ibHrSumQty == ibDeliveryQty)
+                    {
+                        //	这次接收后，发运数量=接收数量
+                        htIB.Add("HRQty", ibHrSumQty.ToString());
+                        htIB.Add("AcGIDate", DateTime.Now.ToString("yyyy-MM-dd"));
+                        htIB.Add("Status", "900");
+                        htIB.Add("ATACSC", DateTime.Now.ToString("yyyy-MM-dd"));
+                    }
+                    else
+                    {
+                        //	这次接收后，发运数量>接收数量
+                        htIB.Add("HRQty", ibHrSumQty.ToString());
+                        htIB.Add("Status", "240");
+                    }
+                    _database.Update("WmsIB", htIB, "Where GUID='" + rowIB["GUID"].ToString() + "'");
                 }
-                else if (ibHrSumQty == ibDeliveryQty)
+                DataTable dtPOItem = this.GetPOItemData(rowReceive["PurchDoc"].ToString(), rowReceive["POItem"].ToString());
+                if (this.CheckDataValid(dtPOItem))
                 {
-                    //	这次接收后，发运数量=接收数量
-                    htIB.Add("HRQty", ibHrSumQty.ToString());
-                    htIB.Add("AcGIDate", DateTime.Now.ToString("yyyy-MM-dd"));
-                    htIB.Add("Status", "900");
-                    htIB.Add("ATACSC", DateTime.Now.ToString("yyyy-MM-dd"));
+                    //更新POItem的相关状态
+                    Hashtable htPOItem = new Hashtable();
+                    DataRow rowPO = dtPOItem.Rows[0];
+                    double poQty = Convert.ToDouble(rowPO["Quantity"].ToString());
+                    double poAlreadyReceive = Convert.ToDouble(rowPO["GRQty"].ToString());
+                    double poGrSumQty = poAlreadyReceive + grQty;
+                    //	这次接收后，接收的数量 大于实际需要接收的数量
+                    if (poGrSumQty > poQty)
+                    {
+                        htPOItem.Add("GRQty", poQty.ToString());
+                        htPOItem.Add("POStatus", "ALL");
+                        htPOItem.Add("Flag", "Complete");
+                    }
+                    else if (poGrSumQty == poQty)
+                    {
+                        //	这次接收后，合同数量=接收数量
+                        htPOItem.Add("GRQty", poGrSumQty.ToString());
+                        htPOItem.Add("POStatus", "ALL");
+                        htPOItem.Add("Flag", "Complete");
+                    }
+                    else
+                    {
+                        //	这次接收后，合同数量>接收数量
+                        htPOItem.Add("GRQty", poGrSumQty.ToString());
+                        htPOItem.Add("POStatus", "Part");
+                        htPOItem.Add("Flag", "Confirmed");
+                    }
+                    _database.Update("WmsPOItem", htPOItem, "Where GUID='" + rowPO["GUID"].ToString() + "'");
                 }
-                else
-                {
-                    //	这次接收后，发运数量>接收数量
-                    htIB.Add("HRQty", ibHrSumQty.ToString());
-                    htIB.Add("Status", "240");
-                }
-                _database.Update("WmsIB", htIB, "Where GUID='" + rowIB["GUID"].ToString() + "'");
-            }
-            DataTable dtPOItem = this.GetPOItemData(rowReceive["PurchDoc"].ToString(), rowReceive["POItem"].ToString());
-            if (this.CheckDataValid(dtPOItem))
-            {
-                //更新POItem的相关状态
-                Hashtable htPOItem = new Hashtable();
-                DataRow rowPO = dtPOItem.Rows[0];
-                double poQty = Convert.ToDouble(rowPO["Quantity"].ToString());
-                double poAlreadyReceive = Convert.ToDouble(rowPO["GRQty"].ToString());
-                double poGrSumQty = poAlreadyReceive + grQty;
-                //	这次接收后，接收的数量 大于实际需要接收的数量
-                if (poGrSumQty > poQty)
-                {
-                    htPOItem.Add("GRQty", poQty.ToString());
-                    htPOItem.Add("POStatus", "ALL");
-                    htPOItem.Add("Flag", "Complete");
-                }
-                else if (poGrSumQty == poQty)
-                {
-                    //	这次接收后，合同数量=接收数量
-                    htPOItem.Add("GRQty", poGrSumQty.ToString());
-                    htPOItem.Add("POStatus", "ALL");
-                    htPOItem.Add("Flag", "Complete");
-                }
-                else
-                {
-                    //	这次接收后，合同数量>接收数量
-                    htPOItem.Add("GRQty", poGrSumQty.ToString());
-                    htPOItem.Add("POStatus", "Part");
-                    htPOItem.Add("Flag", "Confirmed");
-                }
-                _database.Update("WmsPOItem", htPOItem, "Where GUID='" + rowPO["GUID"].ToString() + "'");
             }
             // The receipt is flagged as confirmed after the IB and PO updates, and also when
             // neither row was found.

@@ -513,13 +513,13 @@ namespace com.garravik
             hash.Add("@order_no", OutOrder ?? string.Empty);
             DataTable dt = this._database.GetDataTable(builderSearch.ToString(), hash);
             int i = 0;
-            // For each component, this suggests the location holding the lowest lot number. It
+            // For each component, this suggests the location holding its lowest lot number. It
             // looks among A, B, C, P and R locations of the factory that hold that part. When
             // nothing is found, the row keeps empty strings.
             foreach (DataRow item in dt.Rows)
             {
                 builderSearch.Remove(0, builderSearch.Length);
-                builderSearch.Append("select top 1 (select locate_name from sys_locate as sl where sl.locate_id  = ss.locate_id) as locateName ,ss.lot_no from sys_stock as ss where ss.locate_id in  ( select temp.locate_id from (select  sum(qty) as number ,l.locate_id from sys_stock as s,sys_locate as l where s.locate_id = l.locate_id and s.factory_id = @factory_id and l.locate_type in ('A','B','C','P','R') and s.part_id = @part_id group by l.locate_id) as temp  ) order by ss.lot_no ");
+                builderSearch.Append("select top 1 (select locate_name from sys_locate as sl where sl.locate_id  = ss.locate_id) as locateName ,ss.lot_no from sys_stock as ss where ss.locate_id in  ( select temp.locate_id from (select  sum(qty) as number ,l.locate_id from sys_stock as s,sys_locate as l where s.locate_id = l.locate_id and s.factory_id = @factory_id and l.locate_type in ('A','B','C','P','R') and s.part_id = @part_id group by l.locate_id) as temp  ) and ss.part_id = @part_id order by ss.lot_no ");
                 Hashtable partHash = new Hashtable(2);
                 partHash.Add("@factory_id", factoryID);
                 partHash.Add("@part_id", item["item_part_id"]);

@@ -92,7 +92,7 @@ namespace com.garravik
             {
                 //更新出库单中拣货数量
                 sql += " update g_out_detail set rec_qty = rec_qty + "+row["allSum"]+",rec_carton_qty = rec_carton_qty + "+row["allBox"]+""+
-                    ",diff_Qty = qty - rec_qty where order_no = '"+SqlText(outOrderNo)+"' and part_id = "+row["part_id"]+" ";
+                    ",diff_Qty = qty - rec_qty - "+row["allSum"]+" where order_no = '"+SqlText(outOrderNo)+"' and part_id = "+row["part_id"]+" ";
                 // The checks reuse one batch, so each part gets its own @qtyN/@recN names; T-SQL
                 // does not allow the same variable to be declared twice in a batch. Without the
                 // index suffix, an order with two parts would fail to compile.

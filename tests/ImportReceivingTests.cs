@@ -104,6 +104,16 @@ namespace PDAService.Tests
         }
 
         [Fact]
+        public void SureReceiveBySureNoBooksEveryLineOfSdtcSureNo()
+        {
+            Assert.True(Service().SureReceiveBySureNo("IR-S16", "IR-U1"));
+            DataTable ib = Database.Query("select HRQty, Status from WmsIB where GUID in ('IR-G14', 'IR-G15') order by GUID");
+            Assert.Equal(new object[] { 5.0, "900", 7.0, "900" }, new[] { ib.Rows[0][0], ib.Rows[0][1], ib.Rows[1][0], ib.Rows[1][1] });
+            DataTable po = Database.Query("select GRQty, POStatus from WmsPOItem where PurchDoc='IR-PO7' order by Item");
+            Assert.Equal(new object[] { 5.0, "ALL", 7.0, "ALL" }, new[] { po.Rows[0][0], po.Rows[0][1], po.Rows[1][0], po.Rows[1][1] });
+        }
+
+        [Fact]
         public void CheckAbroadSureAllOnlyReads()
         {
             object[] r = Service().CheckAbroadSureAll("IR-S15", 0, false, CaseList("IR-C10"));

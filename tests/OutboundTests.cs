@@ -125,7 +125,7 @@ namespace PDAService.Tests
         public void UpdateCountFinishesTheOrder()
         {
             Ob.Service().UpdateCount("OB-A7", "OB-O7");
-            Assert.Equal(new[] { new object[] { 6, "2" }, new object[] { 2, "2" } }, Ob.Rows("select rec_qty, status from g_out_detail where order_no='OB-O7' order by part_id"));
+            Assert.Equal(new[] { new object[] { 6, 0, "2" }, new object[] { 2, 0, "2" } }, Ob.Rows("select rec_qty, diff_Qty, status from g_out_detail where order_no='OB-O7' order by part_id"));
             Assert.Equal("N", Ob.Rows("select enabled from g_out_main where order_no='OB-O7'")[0][0]);
             Assert.Empty(Ob.Rows("select 1 from sys_stock where carton_no in ('OB-C17','OB-C18')"));
             Assert.Equal(2, Ob.Rows("select 1 from sys_ht_stock where carton_no in ('OB-C17','OB-C18')").Length);

@@ -1,6 +1,7 @@
 -- Import receiving, receipt confirmation and receipt look-ups (ImportReceivingTests): keys IR-*, ids 81xx.
 -- IR-BL1: cases C1 (2 lines), C2, C3 (cancelled, 999); IR-BL2: C4 (received), C5 (plant CN90);
--- IR-BL4: C7, C8, C9 (received twice); IR-BL5: C10 (2 lines), C11 with receipts to confirm.
+-- IR-BL4: C7, C8, C9 (received twice); IR-BL5: C10 (2 lines), C11 with receipts to confirm;
+-- C14: SDTC, one part on two PO lines under one sure number.
 INSERT INTO sys_emp (emp_id, emp_no, emp_name, passwd, factory_id, enabled) VALUES (8101, 'IR-U1', 'IR User', '', 81, 'Y')
 INSERT INTO WmsMaterial (Material, Bin, MRPType, MG5) VALUES ('IR-M1', 'IR-BIN1', 'PD', 'S1')
 INSERT INTO WmsMaterial (Material, Bin, MRPType, MG5) VALUES ('IR-M2', 'IR-BIN2', 'PD', NULL)
@@ -27,11 +28,17 @@ INSERT INTO WmsIB (RUID, GUID, MeansOfTransID, BLNumber, PurchDoc, POItem, Mater
     VALUES (8112, 'IR-G12', 'IR-C10', 'IR-BL5', 'IR-PO5', '20', 'IR-M2', 10, 5, 'CN10', '100')
 INSERT INTO WmsIB (RUID, GUID, MeansOfTransID, BLNumber, PurchDoc, POItem, Material, DeliveryQuantity, HRQty, Plnt, Status)
     VALUES (8113, 'IR-G13', 'IR-C11', 'IR-BL5', 'IR-PO5', '30', 'IR-M2', 10, 8, 'CN10', '100')
+INSERT INTO WmsIB (RUID, GUID, MeansOfTransID, PurchDoc, POItem, Material, DeliveryQuantity, HRQty, Status)
+    VALUES (8114, 'IR-G14', 'IR-C14', 'IR-PO7', '10', 'IR-M1', 5, 0, '100')
+INSERT INTO WmsIB (RUID, GUID, MeansOfTransID, PurchDoc, POItem, Material, DeliveryQuantity, HRQty, Status)
+    VALUES (8115, 'IR-G15', 'IR-C14', 'IR-PO7', '20', 'IR-M1', 7, 0, '100')
 GO
 INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Quantity, GRQty) VALUES ('IR-P10', 'IR-PO5', '10', 10, 0)
 INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Quantity, GRQty) VALUES ('IR-P20', 'IR-PO5', '20', 10, 5)
 INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Quantity, GRQty) VALUES ('IR-P30', 'IR-PO5', '30', 10, 8)
 INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Vendor, Quantity, GRQty) VALUES ('IR-P60', 'IR-PO6', '10', 'IR-V1', 10, 0)
+INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Quantity, GRQty) VALUES ('IR-P70', 'IR-PO7', '10', 5, 0)
+INSERT INTO WmsPOItem (GUID, PurchDoc, Item, Quantity, GRQty) VALUES ('IR-P71', 'IR-PO7', '20', 7, 0)
 GO
 INSERT INTO WmsGoodsReceive (SureNo, MeansOfTransID, BLNumber, DTCMode) VALUES ('IR-S4', 'IR-C4', 'IR-BL2', 'SDTC')
 INSERT INTO WmsGoodsReceive (SureNo, MeansOfTransID, BLNumber) VALUES ('IR-S9', 'IR-C9', 'IR-BL4')
@@ -46,4 +53,8 @@ INSERT INTO WmsGoodsReceive (SureNo, MeansOfTransID, Reference, BillOfLading, BL
     VALUES ('IR-S13', 'IR-C12', 'IR-R6', 'IR-B6', 'IR-BL6', 'IR-M1', 1, '自定义')
 INSERT INTO WmsGoodsReceive (SureNo, MeansOfTransID, Material, IsSure) VALUES ('IR-S14', 'IR-C13', 'IR-M1', '是')
 INSERT INTO WmsGoodsReceive (SureNo, MeansOfTransID, Material, Bin, DTCMode) VALUES ('IR-S15', 'IR-C10', 'IR-M4', '', 'SDTC')
+INSERT INTO WmsGoodsReceive (SureNo, IBGUID, MeansOfTransID, PurchDoc, POItem, Material, GRQty, DTCMode)
+    VALUES ('IR-S16', 'IR-G14', 'IR-C14', 'IR-PO7', '10', 'IR-M1', 5, 'SDTC')
+INSERT INTO WmsGoodsReceive (SureNo, IBGUID, MeansOfTransID, PurchDoc, POItem, Material, GRQty, DTCMode)
+    VALUES ('IR-S16', 'IR-G15', 'IR-C14', 'IR-PO7', '20', 'IR-M1', 7, 'SDTC')
 GO

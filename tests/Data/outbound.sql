@@ -23,6 +23,8 @@ INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C2', 'L2', 6, 'E', 'OB-G1', 9301, 93, 9301, 'Y')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C3', 'L2', 6, 'E', 'OB-G1', 9302, 93, 9301, 'N')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C4', 'L1', 6, 'E', '', 9302, 93, 9301, 'Y')
+-- OB-P1 also holds a bolt of a lower lot than its seals.
+INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, enabled) VALUES ('OB-BUY', 9313, 'OB-C7', 'L0', 4, 'E', '', 9302, 93, 'Y')
 -- Cartons to pick (OB-P13 at OB-B1) and packed cartons of order OB-S1 (OB-C13 already delivered).
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, enabled) VALUES ('OB-BUY', 9313, 'OB-C5', 'L1', 4, 'E', '', 9306, 93, 'Y')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, enabled) VALUES ('OB-BUY', 9313, 'OB-C6', 'L1', 4, 'E', '', 9306, 93, 'Y')
