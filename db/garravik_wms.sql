@@ -865,7 +865,7 @@ BEGIN
     SET @r_msg = 'OK'
     SELECT @locate_id = l.locate_id, @factory_id = w.factory_id FROM sys_locate AS l
     LEFT JOIN sys_warehouse AS w ON l.warehouse_id = w.warehouse_id
-    WHERE l.locate_name = @locate_no AND l.enabled = 'Y'
+    WHERE l.locate_name = @locate_no
     IF @locate_id IS NULL
     BEGIN
         SET @r_code = 1

@@ -103,6 +103,9 @@ namespace PDAService.Tests
             Assert.Equal(5, Convert.ToInt32(Service().GetPartInfByCartonNo("PRC-Z1").Rows[0]["boxqty"]));
             Assert.Equal("PRC-B1", Locate("PRC-Z2"));
             Assert.Equal("0", Service().NcZLCart_Storage(Cartons(new object[] { "PRC-Z1", "7702", "PRC-P-2", "PRC-L2", "5", "", "1" }), "PRC-NOWHERE"));
+            // A disabled location is found as the caller finds it.
+            Assert.Equal("1", Service().NcZLCart_Storage(Cartons(new object[] { "PRC-Z3", "7702", "PRC-P-2", "PRC-L2", "5", "", "1" }), "PRC-OFF"));
+            Assert.Equal("PRC-OFF", Locate("PRC-Z3"));
 
             Assert.Single(Service().GetCaronNoAll("PRC-F1").Rows);
             Assert.True(Service().FGrk(Cartons(new object[] { "PRC-F1", "", "", "", "", "", "" }), "7702"));

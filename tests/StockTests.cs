@@ -8,6 +8,7 @@ namespace PDAService.Tests
     [Collection("Database")]
     public class PutAwayTests
     {
+        // 5.5 is stored as 5 in the int column, as SQL Server converts it; 2 more make 7.
         [Fact]
         public void SecondPutAwayAddsToTheStock()
         {
@@ -19,7 +20,7 @@ namespace PDAService.Tests
 
             DataTable stock = Database.Query("select material, qty, carton_no, type, update_userid from SysStock where locate_id=8205");
             Assert.Single(stock.Rows);
-            Assert.Equal(new object[] { "PA-M1", 8, "PA-S2", "InStock", "pa_u" }, stock.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "PA-M1", 7, "PA-S2", "InStock", "pa_u" }, stock.Rows[0].ItemArray);
             DataTable history = Database.Query("select qty, carton_no from SysHtStock where locate_id=8205");
             Assert.Equal(new object[] { 5, "PA-S1" }, history.Rows.Cast<DataRow>().Single().ItemArray);
             Assert.Equal("N", Database.Query("select locate_empty from SysLocate where locate_id=8205").Rows[0][0]);

@@ -42,7 +42,6 @@ namespace SqlServerStandIn
             db.Open();
             db.CreateFunction<object, object, object>("tsql_add", Add);
             db.CreateFunction<object, object, object, object>("tsql_str", Str);
-            db.CreateFunction<object, object>("tsql_num", v => v is string s && s.Trim().Length == 0 ? 0L : v);
             db.CreateFunction<object, string, object>("tsql_cast", Cast);
             Sql("PRAGMA journal_mode=WAL; PRAGMA busy_timeout=30000; " +
                 "CREATE TABLE IF NOT EXISTS _tsql_procs(name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT)");

@@ -168,11 +168,12 @@ namespace SqlServerStandIn
 
         // ---- data changes ----
 
-        // SQL Server stores '' as 0 in a numeric column; SQLite would keep the text.
+        // SQL Server converts a value to its int or float column's type ('' is 0, a fraction is
+        // truncated, other text fails); SQLite would keep it as given.
         static string Num(string value, string type)
         {
             type = type.ToLowerInvariant();
-            return type.Contains("int") || type.Contains("float") ? "tsql_num(" + value + ")" : value;
+            return type.Contains("int") || type.Contains("float") ? "tsql_cast(" + value + ", '" + (type.Contains("int") ? "int" : "float") + "')" : value;
         }
 
         string Insert(InsertSpecification s)

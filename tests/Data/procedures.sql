@@ -14,6 +14,7 @@ INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id, enabl
 INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id, enabled) VALUES (7709, 'PRC-MV2', 'A', 7700, 'Y')
 INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id, enabled) VALUES (7710, 'PRC-MV3', 'B', 7700, 'Y')
 INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id, enabled) VALUES (7711, 'PRC-MVX', 'A', 7800, 'Y')
+INSERT INTO sys_locate (locate_id, locate_name, locate_type, warehouse_id, enabled) VALUES (7712, 'PRC-OFF', 'B', 7700, 'N')
 INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (7701, 'PRC-P-1', 'PRC part one', 10)
 INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (7702, 'PRC-P-2', 'PRC part two', 20)
 GO

@@ -22,8 +22,8 @@ INSERT INTO SysStock (material, date_code, qty, status, locate_id, carton_no) VA
 GO
 -- Receipts to put away: PA-S1 and PA-S2 of PA-M1, PA-S4 an SDTC receipt of two rows.
 INSERT INTO WmsGoodsReceive (SureNo, Material, Bin, GRQty, DTCMode) VALUES
-    ('PA-S1', 'PA-M1', 'PA-P01', 5, 'DTC'),
-    ('PA-S2', 'PA-M1', 'PA-P01', 3, 'DTC'),
+    ('PA-S1', 'PA-M1', 'PA-P01', 5.5, 'DTC'),
+    ('PA-S2', 'PA-M1', 'PA-P01', 2, 'DTC'),
     ('PA-S4', 'PA-M4', 'PA-P01', 1, 'SDTC'),
     ('PA-S4', 'PA-M5', 'PA-P01', 2, 'SDTC')
 GO
