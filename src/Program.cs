@@ -78,19 +78,30 @@ namespace com.garravik
             await context.Response.Body.WriteAsync(body);
         }
 
-        // XmlSerializer cannot write a DataTable inside an object[], so an object[] is written item by item.
+        // An object[] is written item by item as ASMX does: each item an anyType element with its
+        // xsi:type (or xsi:nil). XmlSerializer cannot write a DataTable as an object, so a DataTable
+        // item is an anyType element holding the table's own XML (schema and diffgram).
         static void Write(XmlWriter writer, object value, Type type)
         {
             if (value is object[] items && type == typeof(object[]))
             {
                 writer.WriteStartElement("ArrayOfAnyType", Ns);
+                writer.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+                writer.WriteAttributeString("xmlns", "xsd", null, "http://www.w3.org/2001/XMLSchema");
                 foreach (object item in items)
-                    Write(writer, item, item == null ? typeof(object) : item.GetType());
+                    Write(writer, item, typeof(object));
                 writer.WriteEndElement();
                 return;
             }
             if (value is DataTable table && table.TableName == "")
                 table.TableName = "Table";
+            if (value is DataTable && type == typeof(object))
+            {
+                writer.WriteStartElement("anyType", Ns);
+                ((IXmlSerializable)value).WriteXml(writer);
+                writer.WriteEndElement();
+                return;
+            }
             new XmlSerializer(type, Ns).Serialize(writer, value);
         }
     }

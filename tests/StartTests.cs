@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -49,16 +50,24 @@ namespace PDAService.Tests
 
             // A DataTable parameter goes as WriteXml with its schema; the method hands it back in slot [4].
             DataTable cases = new DataTable("cases");
-            cases.Columns.Add("箱号");
+            foreach (string c in new[] { "箱号", "序号", "完成", "运单号", "发票号", "分运单号" })
+                cases.Columns.Add(c);
             cases.Rows.Add("OTHER");
             StringWriter xml = new StringWriter();
             cases.WriteXml(xml, XmlWriteMode.WriteSchema);
-            XElement[] items = Call(client, "CheckAbroadSureAll", "sureNo", "START-S1", "caseCount", "0", "isPartsCase", "false", "caseLists", xml.ToString()).Elements().ToArray();
-            Assert.Equal(10, items.Length);
-            Assert.Equal(new[] { "true", "false", "false", "true" }, items.Take(4).Select(e => e.Value));
-            Assert.Equal("OTHER", Table(items[4]).Rows[0]["箱号"]);
-            Assert.Equal("", items[5].Value); // never set: nil
-            Assert.Equal("START-C1", items[9].Value);
+            // An object[] is read as a scanner's proxy reads it; the DataTable item comes as its XML nodes.
+            XmlSerializer array = new XmlSerializer(typeof(object[]), Ns);
+            XElement answer = Call(client, "CheckAbroadSureAll", "sureNo", "START-S1", "caseCount", "0", "isPartsCase", "false", "caseLists", xml.ToString());
+            object[] items = (object[])array.Deserialize(answer.CreateReader());
+            Assert.Equal(new object[] { true, false, false, true }, items[..4]);
+            Assert.IsType<XmlNode[]>(items[4]);
+            DataTable back = new DataTable();
+            ((IXmlSerializable)back).ReadXml(answer.Elements().ElementAt(4).CreateReader());
+            Assert.Equal("OTHER", back.Rows[0]["箱号"]);
+            Assert.Null(items[5]); // never set
+            Assert.Equal("START-C1", items[9]);
+            items = (object[])array.Deserialize(Call(client, "AbroadSureAll", "sureNo", "START-S1", "userNo", "start_u", "caseCount", "2", "isPartsCase", "false", "caseLists", xml.ToString()).CreateReader());
+            Assert.Equal(3, items[5]);
 
             Assert.Equal(System.Net.HttpStatusCode.NotFound, (await client.PostAsync("/PDAService.asmx/Nope", null)).StatusCode);
         }
