@@ -101,7 +101,7 @@ namespace DataAccessLayer
             {
                 SqlTransaction transaction = connection.BeginTransaction();
                 try
-            {
+                {
                     for (int i = 0; i < sqlList.Count; i++)
                     {
                         Hashtable parameters = parameterList != null && i < parameterList.Count ? parameterList[i] : null;

@@ -173,7 +173,8 @@ namespace SqlServerStandIn
         static string Num(string value, string type)
         {
             type = type.ToLowerInvariant();
-            return type.Contains("int") || type.Contains("float") ? "tsql_cast(" + value + ", '" + (type.Contains("int") ? "int" : "float") + "')" : value;
+            string kind = type.Contains("int") ? "int" : type.Contains("float") ? "float" : null;
+            return kind == null ? value : "tsql_cast(" + value + ", '" + kind + "')";
         }
 
         string Insert(InsertSpecification s)
