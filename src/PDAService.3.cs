@@ -810,7 +810,7 @@ namespace com.garravik
                     sbSQL.Append(",[locate_id],[date_code],[sta_order_no],[enabled],[guid])  ");
                     sbSQL.Append("select ruid,order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date, ");
                     sbSQL.Append("part_id,carton_no,lot_no,qty,snp_qty,plan_qty,status,iss_seq,group_no,  ");
-                    sbSQL.Append("locate_id,date_code,factory_id,enabled,newid() ");
+                    sbSQL.Append("locate_id,date_code,sta_order_no,enabled,newid() ");
                     sbSQL.Append(" from sys_stock where carton_no=@carton_no");
                     ht = new Hashtable(1);
                     ht.Add("@carton_no", cartonNo);

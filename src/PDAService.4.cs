@@ -15,7 +15,7 @@ namespace com.garravik
         #region 机动 外购件入库
         /// <summary>
         /// Books purchased parts into stock: one new 'D' header order, then for each carton the
-        /// stock procedure plus a detail line. Returns the result of the batched inserts only.
+        /// stock procedure plus a detail line, all in one batch. Returns the batch's result.
         /// </summary>
         public bool NcCart_Storage(DataTable dt)
         {
@@ -90,12 +90,10 @@ namespace com.garravik
                 dbHt.Add("@lot_no", Lot_no);
                 dbHt.Add("@qty", Qty);
                 dbHt.Add("@locate_no", locate_no);
-                // The NcCart_Storage procedure runs immediately, one call per carton, outside the
-                // queued batch. Its changes already exist when the final batch runs, whether or
-                // not that batch succeeds. r_msg is read but the method still returns only the
-                // batch result.
-                DataTable tmpDT2 = _database.GetDataTable(sb.ToString(), dbHt);
-                strResult = tmpDT2.Rows[0]["r_msg"].ToString();
+                // The NcCart_Storage procedure is queued with the header and detail inserts, so it
+                // commits or fails together with them.
+                sufSql.Add(sb.ToString());
+                sufHt.Add(dbHt);
 
                 strSql.Remove(0, strSql.Length);
                 strSql.Append("insert into g_nc_listDetail(order_no,part_id,carton_no,lot_no,qty,vendor_id,guid) ");
@@ -194,7 +192,7 @@ namespace com.garravik
                 string qty = dr["qty"].ToString();
                 string vendorId = dr["vendor_id"].ToString();
                 strSql.Remove(0, strSql.Length);
-                // Unlike NcCart_Storage, the procedure is queued here, so it commits or fails
+                // As in NcCart_Storage, the procedure is queued here, so it commits or fails
                 // together with the header and detail inserts.
                 strSql.Append("Exec NcZLCart_Storage @orderNo,@carton_no,@part_id,@part_no,@lot_no,@qty,@locate_no,'',''");
                 hashtable = new Hashtable(7);
@@ -486,8 +484,9 @@ namespace com.garravik
             StringBuilder strSql = new StringBuilder(1024);
             strSql.Remove(0, strSql.Length);
             // Returns the location's locate_id parsed as an int, not a row count. 0 means the
-            // location is not on any count sub-row. int.Parse throws if locate_id is not numeric.
-            strSql.Append("select locate_id from g_Checking_listSub where locate_id = (select top 1 locate_id from sys_locate where locate_name = @value)");
+            // location is not on a count sub-row of this order. int.Parse throws if locate_id is
+            // not numeric.
+            strSql.Append("select locate_id from g_Checking_listSub where order_no = @orderNo and locate_id = (select top 1 locate_id from sys_locate where locate_name = @value)");
             object count = _database.GetScalar(strSql.ToString(),ht);
             if (count == null || int.Parse(count.ToString()) == 0)
                 return 0;
@@ -565,11 +564,11 @@ namespace com.garravik
             {
                 //查找SYS_STOCK表的尾数
                 strSql.Remove(0, strSql.Length);
-                // If the carton is not at that location in sys_stock, tempObj is null and that
-                // null is what gets written.
+                // If the carton is not at that location in sys_stock, tempObj is null and 0 is
+                // written, so the part's running total keeps its earlier counts.
                 strSql.Append("select qty from sys_stock where carton_no =@conNo and locate_id = @locate");
                 tempObj = _database.GetScalar(strSql.ToString(), ht);
-                reHt.Add("@tempObj", tempObj);
+                reHt.Add("@tempObj", tempObj ?? 0);
             }
             else
             {

@@ -270,7 +270,7 @@ namespace com.garravik
             // under the column name locate_id.
             string sql = @" select locate_name as locate_id,count(*)as qty from sys_stock as A inner join sys_locate as B on a.locate_id=b.locate_id
                             where group_no=(select top 1 group_no FROM sys_stock WHERE carton_no='" + SqlText(cart_no) + "') and group_no<>''"+
-                             " group by lot_no,locate_name ";
+                             " group by locate_name ";
             return _database.GetDataTable(sql);
         }
 
@@ -292,6 +292,7 @@ namespace com.garravik
         public static void Print(string bartendPath, string labelPath)
         {
             Process process = new Process();
+            bool started = false;
             // Short 8.3 paths keep spaces out of the command line passed to BarTender. /p prints
             // the label and /x closes the program afterward.
             process.StartInfo = new ProcessStartInfo(ToShortPathName(bartendPath), " /F=" + ToShortPathName(labelPath) + " /p /x");
@@ -301,18 +302,22 @@ namespace com.garravik
             process.StartInfo.RedirectStandardOutput = true;
             try
             {
-                process.Start();
+                started = process.Start();
                 // The wait is at most 10 seconds. A process that is still running after that is
                 // killed, so the call never blocks longer than this.
                 process.WaitForExit(10000);
                 if (!process.HasExited)
                 {
                     process.Kill();
-                    process.Dispose();
                 }
+                process.Dispose();
             }
             catch
             {
+                // A BarTender that did not start has nothing to kill: its failure goes on to the
+                // caller, which then leaves the labels unmarked.
+                if (!started)
+                    throw;
                 process.Kill();
                 process.Dispose();
             }

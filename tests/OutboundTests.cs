@@ -174,8 +174,8 @@ namespace PDAService.Tests
             Assert.Equal(new[] { new object[] { "Seal", "OB-A1", "L2", 6, 12, 2, "OB Factory", "OB Store", "OB Vendor" }, new object[] { "Seal", "OB-P1", "L1", 6, 6, 1, "OB Factory", "OB Store", "OB Vendor" } },
                 Ob.Rows(Ob.Service().GetPartById("OB-P11")));
             Assert.Equal(new object[] { "OB-P11", "Seal", "L2", 6, "OB Factory", "OB Store", 6, "OB-V1", "OB Vendor", "OB-A1" }, Ob.Rows(Ob.Service().GetCartonById("OB-C1")).Single());
-            // Group OB-G1: two cartons at OB-A1, one (disabled) at OB-P1; OB-C4 has no group.
-            Assert.Equal(new[] { new object[] { "OB-A1", 2 }, new object[] { "OB-P1", 1 } }, Ob.Rows(Ob.Service().QueryMoveCount("OB-C1")));
+            // Group OB-G1: three cartons of two lots at OB-A1, one (disabled) at OB-P1; OB-C4 has no group.
+            Assert.Equal(new[] { new object[] { "OB-A1", 3 }, new object[] { "OB-P1", 1 } }, Ob.Rows(Ob.Service().QueryMoveCount("OB-C1")));
             Assert.Empty(Ob.Service().QueryMoveCount("OB-C4").Rows);
         }
     }

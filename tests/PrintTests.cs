@@ -46,6 +46,13 @@ namespace PDAService.Tests
             Assert.True(service.IsPrintedByCase("PRT-C1", 2));
         }
 
+        // A BarTender that does not start: its own failure reaches the caller, which marks nothing printed.
+        [Fact]
+        public void MissingBarTenderFailsThePrint()
+        {
+            Assert.Throws<System.ComponentModel.Win32Exception>(() => com.garravik.BarTenderPrint.Print(Path.Combine(AppContext.BaseDirectory, "none.exe"), "x.btw"));
+        }
+
         [Fact]
         public void PrintSmallLabelByMaterialPrintsEachPage()
         {

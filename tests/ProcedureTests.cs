@@ -91,6 +91,9 @@ namespace PDAService.Tests
             string prefix = "NC" + DateTime.Now.ToString("yyyyMMdd");
             Assert.True(Service().NcCart_Storage(Cartons(new object[] { "PRC-N1", "7701", "PRC-P-1", "PRC-L1", "8", "PRC-A1", "1" })));
             Assert.True(Service().NcCart_Storage(Cartons(new object[] { "PRC-N2", "7701", "PRC-P-1", "PRC-L1", "8", "PRC-NOWHERE", "1" })));
+            // A carton with no stock row stops the whole booking: the cartons before it stay where they were.
+            Assert.Throws<IndexOutOfRangeException>(() => Service().NcCart_Storage(Cartons(new object[] { "PRC-N2", "7701", "PRC-P-1", "PRC-L1", "8", "PRC-A1", "1" },
+                new object[] { "PRC-NONE", "7701", "PRC-P-1", "PRC-L1", "8", "PRC-A1", "1" })));
             DataRow n1 = Service().CheckNC_Cart_no("PRC-N1", "DJ").Rows[0];
             Assert.Equal("PRC-A1", n1["locate_name"]);
             Assert.StartsWith(prefix, n1["sta_order_no"].ToString());

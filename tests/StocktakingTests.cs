@@ -46,6 +46,7 @@ namespace PDAService.Tests
             Assert.Empty(Service().CheckLocateType("9202").Rows);
             Assert.Equal(9203, Service().CheckLocate("ST-L3", "ST-O3"));
             Assert.Equal(0, Service().CheckLocate("ST-L4", "ST-O3"));
+            Assert.Equal(0, Service().CheckLocate("ST-L1", "ST-O5")); // on orders ST-O1 and ST-O3 only
             Assert.Equal("ST-L3", Service().GetLocateByBoxNo("ST-C7"));
             Assert.Equal("", Service().GetLocateByBoxNo("ST-NONE"));
             Assert.Equal(new[] { "ST-L1/ST-P1/0" }, Rows(Service().GetCheckDetail("9201"), "locate_name", "part_no", "checkQty"));
@@ -75,7 +76,9 @@ namespace PDAService.Tests
             Assert.Equal("3", Service().UpateMtQty("ST-O1", "ST-C1", "9201", -1, "9201", "2024-01-06", "10:00:00"));
             Assert.Equal("2", Service().UpateMtQty("ST-O1", "ST-C1", "9201", 4, "9201", "2024-01-06", "10:00:00"));
             Assert.Equal("3", Service().UpateMtQty("ST-O1", "ST-C2", "9201", 5, "9201", "2024-01-06", "10:00:00"));
-            Assert.Equal(new[] { "ST-C1/10", "ST-C2/5" }, Rows(Database.Query("select carton_no, chk_qty from g_Checking_listDetail where order_no='ST-O1' order by carton_no"), "carton_no", "chk_qty"));
+            // ST-C3's stock is at another location: -1 counts it as 0 and the part's total stays.
+            Assert.Equal("3", Service().UpateMtQty("ST-O1", "ST-C3", "9201", -1, "9201", "2024-01-06", "10:00:00"));
+            Assert.Equal(new[] { "ST-C1/10", "ST-C2/5", "ST-C3/0" }, Rows(Database.Query("select carton_no, chk_qty from g_Checking_listDetail where order_no='ST-O1' order by carton_no"), "carton_no", "chk_qty"));
             Assert.Equal(15, Int("select chk_qty from g_Checking_listSub where order_no='ST-O1'"));
         }
 

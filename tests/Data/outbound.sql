@@ -18,10 +18,12 @@ INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9313
 INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9314, 'OB-P14', 'Ring', 5)
 INSERT INTO sys_part (part_id, part_no, part_spec, default_box_qty) VALUES (9315, 'OB-P15', 'Motor', 5)
 GO
--- Stock of part OB-P11: group OB-G1 (two cartons at OB-A1, one disabled at OB-P1), OB-C4 at OB-P1.
+-- Stock of part OB-P11: group OB-G1 (two cartons at OB-A1 and a disabled one of lot L3, one disabled at
+-- OB-P1), OB-C4 at OB-P1.
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C1', 'L2', 6, 'E', 'OB-G1', 9301, 93, 9301, 'Y')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C2', 'L2', 6, 'E', 'OB-G1', 9301, 93, 9301, 'Y')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C3', 'L2', 6, 'E', 'OB-G1', 9302, 93, 9301, 'N')
+INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C10', 'L3', 6, 'E', 'OB-G1', 9301, 93, 9301, 'N')
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, vendor_id, enabled) VALUES ('OB-BUY', 9311, 'OB-C4', 'L1', 6, 'E', '', 9302, 93, 9301, 'Y')
 -- OB-P1 also holds a bolt of a lower lot than its seals.
 INSERT INTO sys_stock (order_no, part_id, carton_no, lot_no, qty, status, group_no, locate_id, factory_id, enabled) VALUES ('OB-BUY', 9313, 'OB-C7', 'L0', 4, 'E', '', 9302, 93, 'Y')

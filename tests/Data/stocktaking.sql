@@ -32,6 +32,7 @@ INSERT INTO g_Checking_listMain (order_no, factory_id, warehouse_id, chk_type, c
 INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O1', 1, 9201, 9201, 17, 0)
 INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O1', 9201, 9201, 9201, 'ST-C1', 10, 0)
 INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O1', 9201, 9201, 9201, 'ST-C2', 7, 0)
+INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O1', 9201, 9201, 9201, 'ST-C3', 5, 0)
 INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O3', 1, 9203, 9202, 2, 2)
 INSERT INTO g_Checking_listSub (order_no, card_no, locate_id, part_id, stock_qty, chk_qty) VALUES ('ST-O3', 2, 9201, 9201, 17, 0)
 INSERT INTO g_Checking_listDetail (order_no, warehouse_id, locate_id, part_id, carton_no, stock_qty, chk_qty) VALUES ('ST-O3', 9202, 9203, 9202, 'ST-C7', 2, 2)
