@@ -901,7 +901,9 @@ namespace com.garravik
 
             try
             {
-                _database.ExecuteSQL(list, htList);
+                // The batch is rolled back and reports false when one of its statements fails.
+                if (!_database.ExecuteSQL(list, htList))
+                    return "此据质检提交失败，请确认网骆连接!";
             }
             catch (Exception ex)
             {

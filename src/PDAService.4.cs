@@ -332,15 +332,14 @@ namespace com.garravik
                 strSql.Remove(0, strSql.Length);
                 hashtable = new Hashtable(1);
                 // The backup must be queued before the UPDATE below. The batch runs in order, so
-                // the copy keeps the old locate_id and status. sys_ht_stock.sta_order_no receives
-                // sys_stock.factory_id.
+                // the copy keeps the old locate_id and status.
                 strSql.Append("INSERT INTO [sys_ht_stock] ");
                 strSql.Append("(ruid,[order_no],[weekly_order_no],[type_id],[buy_no],[vendor_id],[se_date],[part_id] ");
                 strSql.Append(",[carton_no],[lot_no],[qty],[snp_qty],[plan_qty],[status],[iss_seq],[group_no] ");
                 strSql.Append(",[locate_id],[date_code] ,[sta_order_no],[enabled],[guid])  ");
                 strSql.Append("select ruid, order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date, ");
                 strSql.Append("part_id,carton_no,lot_no,qty,snp_qty,plan_qty,status,iss_seq,group_no, ");
-                strSql.Append("locate_id,date_code,factory_id,enabled,newid()");
+                strSql.Append("locate_id,date_code,sta_order_no,enabled,newid()");
                 strSql.Append("from sys_stock where carton_no=@carton_no ");
                 hashtable.Add("@carton_no", cart_no);
                 sufSql.Add(strSql.ToString());

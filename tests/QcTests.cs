@@ -14,6 +14,11 @@ namespace PDAService.Tests
             DataTable dt = new DataTable();
             dt.Columns.Add("carton_no");
             dt.Columns.Add("nc_qty");
+            dt.Rows.Add("QC-C2", "x");
+            // A failing batch is rolled back and reported: QC-O1 stays open.
+            Assert.NotEqual("", new com.garravik.PDAService().ConfirmQcOrder("QC-O1", "9601", dt));
+            Assert.Equal(2, Database.Query("select 1 from g_qc_list where order_no='QC-O1' and is_qc='N'").Rows.Count);
+            dt.Rows.Clear();
             dt.Rows.Add("QC-C1", "3");
             Assert.Equal("", new com.garravik.PDAService().ConfirmQcOrder("QC-O1", "9601", dt));
 
