@@ -45,7 +45,6 @@ namespace com.garravik
             sufHt.Add(ht);
 
             bool isFlag = false;
-            string strResult = string.Empty;
             // An empty table still queues and writes the header, so an order with no details is
             // created.
             foreach (DataRow dr in dt.Rows)
