@@ -42,10 +42,7 @@ namespace com.garravik
             // Only stock with status 'A' and locate_id 0 is returned, meaning cartons not yet
             // moved. After PutInSubmit a carton has status 'B', so it drops out of this list.
             string sql = " select part_id,(select part_no from sys_part as p where p.part_id = s.part_id) as partNo,carton_no,lot_no,qty from sys_stock as s where order_no = '" + SqlText(orderNo) + "' and status = 'A' and locate_id = 0";
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(sql);
-            return _database.GetDataTable(sb.ToString());
+            return _database.GetDataTable(sql);
         }
 
         //提交之后保存数据
@@ -70,11 +67,8 @@ namespace com.garravik
                      + "select  order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date,part_id,part_no,carton_no,lot_no,qty,snp_qty,plan_qty,status,iss_seq,group_no,locate_id,date_code,type,"+SqlNumber(list[3])+" as  factoryID,prd_lot_no,ship_no,version_no from sys_stock where carton_no = '"+SqlText(row["carton_no"])+"'";
              }
 
-             StringBuilder sb = new StringBuilder(1024);
-             sb.Remove(0, sb.Length);
-             sb.Append(sql);
              ArrayList arry = new ArrayList();
-             arry.Add(sb.ToString());
+             arry.Add(sql);
              return _database.ExecuteSQL(arry);
         }
 
@@ -102,10 +96,7 @@ namespace com.garravik
                 i++;
             }
 
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(sql);
-            _database.ExecuteSQL(sb.ToString());
+            _database.ExecuteSQL(sql);
             sql = " select status from g_out_detail where order_no = '" + SqlText(outOrderNo) + "'";
             outTable.Clear();
             outTable = _database.GetDataTable(sql);
@@ -135,10 +126,7 @@ namespace com.garravik
                     " delete ss from sys_stock as ss where ss.carton_no in (select dd.carton_no from g_allocate_ht_listDetail as dd left join "+
                     " g_allocate_ht_listMain as mm on mm.order_no = dd.order_no where mm.ref_no = '"+SqlText(outOrderNo)+"' and mm.type_code = 'O')"; 
 
-                StringBuilder stb = new StringBuilder(1024);
-                stb.Remove(0, stb.Length);
-                stb.Append(sql);
-                _database.ExecuteSQL(stb.ToString());
+                _database.ExecuteSQL(sql);
             }
         }
 
@@ -163,8 +151,7 @@ namespace com.garravik
             hashTable.Add("@factoryId", factoryId);
             hashTable.Add("@cartonNo", cartonNo);
 
-            int result = 0;
-            result = _database.ExecuteSQL(sqlCmd, hashTable);
+            int result = _database.ExecuteSQL(sqlCmd, hashTable);
 
             if (result > 0)
                 return true;
@@ -178,13 +165,9 @@ namespace com.garravik
             //检查该条码是否正在盘点中
             string sql = " select count(*) from g_Checking_listDetail as d left join g_Checking_listMain as m on d.order_no = m.order_no where " +
                 "d.carton_no = '"+SqlText(boxNo)+"' and m.factory_id = "+SqlNumber(factoryID)+" and status in ('1','2','3')";
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(sql);
-            int count = 0;
             // A count greater than zero means the carton is on an inventory check list with status
             // 1, 2 or 3. The method returns true only when the carton is free to move.
-            count = (int)_database.GetScalar(sb.ToString());
+            int count = (int)_database.GetScalar(sql);
             if (count == 0)
                 return true;
             else
@@ -368,8 +351,7 @@ namespace com.garravik
             // The buffer holds 256 characters. If the API fails or the short path would be longer
             // than that, the buffer stays empty and an empty string is returned.
             StringBuilder s = new StringBuilder(256);
-            int i = s.Capacity;
-            int result = GetShortPathName(longName, s, i);
+            GetShortPathName(longName, s, s.Capacity);
             return s.ToString();
         }
     }

@@ -409,7 +409,6 @@ namespace com.garravik {
             // it run separately, whatever the batch returns.
             List<string> listSql = new List<string>();
             List<Hashtable> listTable = new List<Hashtable>();
-            string sql = string.Empty;
             Hashtable table = new Hashtable();
             
             int locateID = GetLocateIDByName(rLocateName);

@@ -20,10 +20,7 @@ namespace com.garravik
             Hashtable htb = new Hashtable(1);
             htb.Add("@carton_no", boxNo);
             string sql = "select * from sys_stock where carton_no = @carton_no";
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0, builder.Length);
-            builder.Append(sql);
-            DataTable table = _database.GetDataTable(builder.ToString(), htb);
+            DataTable table = _database.GetDataTable(sql, htb);
             // If the scanned code is a known carton, the method returns that stock table cleared:
             // the stock columns are kept but no rows. Only an unknown code is looked up as a part
             // number.
@@ -75,11 +72,8 @@ namespace com.garravik
                          + " update g_Checking_listSub set chk_qty = chk_qty - @qty,update_userid = " + NumberLiteral(userID) + ",update_ymd = '" + EscapeLiteral(ymd) + "',update_hms ='" + EscapeLiteral(hms) + "' where order_no = '" + EscapeLiteral(order) + "' and part_id = @part and locate_id = " + NumberLiteral(locate)
                          + " update g_Checking_listDetail set chk_qty = " + count + ",update_userid = " + NumberLiteral(userID) + ",update_ymd = '" + EscapeLiteral(ymd) + "',update_hms ='" + EscapeLiteral(hms) + "' where order_no = '" + EscapeLiteral(order) + "' and carton_no = '" + EscapeLiteral(boxNo) + "'"
                          + " update g_Checking_listSub set chk_qty = chk_qty + " + count + ",update_userid = " + NumberLiteral(userID) + ",update_ymd = '" + EscapeLiteral(ymd) + "',update_hms ='" + EscapeLiteral(hms) + "' where order_no = '" + EscapeLiteral(order) + "' and part_id = @part and locate_id = " + NumberLiteral(locate);
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0, builder.Length);
-            builder.Append(sql);
             ArrayList array = new ArrayList();
-            array.Add(builder.ToString());
+            array.Add(sql);
             return _database.ExecuteSQL(array);
         }
 
@@ -149,10 +143,7 @@ namespace com.garravik
             htb.Add("@order_no", order);
             htb.Add("@locate_id", locate);
             string sql = " select chk_qty from g_Checking_listDetail where carton_no = @carton_no and order_no = @order_no and locate_id = @locate_id";
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0, builder.Length);
-            builder.Append(sql);
-            object num = _database.GetScalar(builder.ToString(), htb);
+            object num = _database.GetScalar(sql, htb);
             // This throws the same way when no check row matches carton, order and location.
             return (int)num;
         }
@@ -199,7 +190,6 @@ namespace com.garravik
             htb.Add("@locate_id", locate);
             string sql = "select count(*) from g_Checking_listDetail where order_no = @order_no and locate_id = @locate_id";
             int num = (int)_database.GetScalar(sql, htb);
-            bool flag = false;
             if(num == 0)
             {
                 // If the location ID is not in sys_locate, the insert-select adds nothing, yet the
@@ -214,8 +204,7 @@ namespace com.garravik
             }
             ArrayList list = new ArrayList();
             list.Add(sql);
-            flag = _database.ExecuteSQL(list);
-            return flag;
+            return _database.ExecuteSQL(list);
         }
 
         public DataTable GetAllFactory()
@@ -259,9 +248,7 @@ namespace com.garravik
                             sys_locate as l on s.locate_id = l.locate_id where s.factory_id = @factory_id and 
                             s.part_id in (" + partID.Replace("'","''") + @") and l.locate_type in ('A','B','C','P','R') and s.enabled = 'Y' group by s.part_id, s.locate_id,s.lot_no,l.locate_name order by s.part_id,s.lot_no,
                             sum(s.qty) desc,s.locate_id,l.locate_name";
-            builder.Remove(0,builder.Length);
-            builder.Append(sql);
-            DataTable locateTable = _database.GetDataTable(builder.ToString(), locateHtb);
+            DataTable locateTable = _database.GetDataTable(sql, locateHtb);
             foreach(DataRow row in table.Rows)
             {
                 foreach(DataRow tempRow in locateTable.Rows)
@@ -320,10 +307,7 @@ namespace com.garravik
                 sql += @")";
             }
 
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0, builder.Length);
-            builder.Append(sql);
-            object count = _database.GetScalar(builder.ToString(), htb);
+            object count = _database.GetScalar(sql, htb);
             if (count == null || count.ToString().Equals("0"))
                 return false;
             else
@@ -337,8 +321,7 @@ namespace com.garravik
         /// </summary>
         public bool Submit(DataTable objTable, List<string> list, string factoryID, string factory_from_name,int iuserID)
         {
-            string sql = "";
-            sql = " declare @facFromId  int  select  @facFromId = factory_id from sys_factory where factory_name = '" + EscapeLiteral(list[4])
+            string sql = " declare @facFromId  int  select  @facFromId = factory_id from sys_factory where factory_name = '" + EscapeLiteral(list[4])
                   + "' insert into g_allocate_ht_listMain (order_no,type_code,ref_no,car_no,factory_id,update_userid) values ('"
                   + EscapeLiteral(list[0]) + "','" + EscapeLiteral(list[1]) + "',@facFromId,'" + EscapeLiteral(list[3]) + "'," + NumberLiteral(factoryID) + "," + iuserID + ")  ";
 
@@ -378,8 +361,7 @@ namespace com.garravik
         /// </summary>
         public bool SubmitOne(DataTable objTable, List<string> list, string factoryID, string factory_from_name, int iuserID)
         {
-            string sql = "";
-            sql = " declare @facFromId  int  select  @facFromId = factory_id from sys_factory where factory_name = '" + EscapeLiteral(list[4]) + "'   ";
+            string sql = " declare @facFromId  int  select  @facFromId = factory_id from sys_factory where factory_name = '" + EscapeLiteral(list[4]) + "'   ";
 
             foreach (DataRow row in objTable.Rows)
             {
@@ -444,10 +426,7 @@ namespace com.garravik
             string sql = "select s.part_id,(select part_no from sys_part as p where p.part_id = s.part_id) as partNo,s.carton_no,s.lot_no,1 as boxQty,s.qty ,'未扫描' as isScan ,s.group_no,s.locate_id,(select p.default_box_qty from sys_part as p where p.part_id = s.part_id) as defaultBoxQty  from sys_stock as s where s.locate_id = (select top 1 locate_id from sys_factory as f left join sys_warehouse as w on f.factory_id = w.factory_id"
                          + " left join  sys_locate as l on w.warehouse_id = l.warehouse_id where locate_type = 'G'and f.factory_id = @factory_id) and s.carton_no in "
                          + "(select hd.carton_no from g_allocate_ht_listDetail as hd where  hd.factory_id = (select sf.factory_id from sys_factory as sf where sf.factory_name = @factory_name) and enabled = 'Y')";
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0,builder.Length);
-            builder.Append(sql);
-            return _database.GetDataTable(builder.ToString(), htb);
+            return _database.GetDataTable(sql, htb);
         }
 
         /// <summary>
@@ -508,11 +487,8 @@ namespace com.garravik
                          + " update g_allocate_ht_listDetail set enabled = 'N' where type_code = 'T' and carton_no = '" + EscapeLiteral(table.Rows[i]["carton_no"]) + "'";
                  
             }
-            StringBuilder builder = new StringBuilder(1024);
-            builder.Remove(0,builder.Length);
-            builder.Append(sql);
             ArrayList array = new ArrayList();
-            array.Add(builder.ToString());
+            array.Add(sql);
             return _database.ExecuteSQL(array);
         }
     }

@@ -44,7 +44,6 @@ namespace com.garravik
             sufSql.Add(strSql.ToString());
             sufHt.Add(ht);
 
-            bool isFlag = false;
             // An empty table still queues and writes the header, so an order with no details is
             // created.
             foreach (DataRow dr in dt.Rows)
@@ -66,16 +65,6 @@ namespace com.garravik
                 // before NcCart_Storage runs, not from the scanned row.
                 string lot_no = dt2.Rows[0]["lot_no"].ToString();
                 string vendor_id = dt2.Rows[0]["vendor_id"].ToString();
-                string locate_id = dt2.Rows[0]["locate_id"].ToString();
-                string order_id = dt2.Rows[0]["order_no"].ToString();
-                string weekly_order_no = dt2.Rows[0]["weekly_order_no"].ToString();
-                string type_id = dt2.Rows[0]["type_id"].ToString();
-                string buy_no = dt2.Rows[0]["buy_no"].ToString();
-                string se_date = dt2.Rows[0]["se_date"].ToString();
-                string snp_qty = dt2.Rows[0]["snp_qty"].ToString();
-                string plan_qty = dt2.Rows[0]["plan_qty"].ToString(); //计划数量
-                string group_no = dt2.Rows[0]["group_no"].ToString();
-                string factory_id = dt2.Rows[0]["factory_id"].ToString();
                 string qty = dt2.Rows[0]["qty"].ToString();
                 string p_Id = dt2.Rows[0]["part_id"].ToString();
                 StringBuilder sb = new StringBuilder(1024);
@@ -109,8 +98,7 @@ namespace com.garravik
             }
 
             // 事务执行
-            isFlag = _database.ExecuteSQL(sufSql, sufHt);
-            return isFlag;
+            return _database.ExecuteSQL(sufSql, sufHt);
 
         }
         #endregion
@@ -146,7 +134,6 @@ namespace com.garravik
             DataTable tmpDT = null;
             // Placeholder kept only when the 'sn11' sequence returns no row.
             string orderNo = "NCZL";
-            string strResult = string.Empty;
             StringBuilder strSql = new StringBuilder(1024);
             Hashtable hashtable = new Hashtable();
             strSql.Append("SELECT locate_type FROM sys_locate WHERE ");
@@ -169,10 +156,6 @@ namespace com.garravik
             }
             List<string> sufSql = new List<string>();//记录需要执行的SQL语句
             List<Hashtable> sufHt = new List<Hashtable>();
-            strSql = new StringBuilder(1024);
-            hashtable = new Hashtable();
-            strSql = new StringBuilder(1024);
-            hashtable = new Hashtable(1);
             strSql.Remove(0, strSql.Length);
             strSql.Append("INSERT INTO g_nc_listMain(order_no,type_code,guid)");
             strSql.Append(" VALUES(@order_no,@locate_type,newid())");
@@ -224,10 +207,9 @@ namespace com.garravik
             if (dt.Rows.Count > 0)
                 isFlag = _database.ExecuteSQL(sufSql, sufHt);
             if (isFlag)
-                strResult = "1";
+                return "1";
             else
-                strResult = "0";
-            return strResult;
+                return "0";
         }
         #endregion
 
@@ -314,20 +296,9 @@ namespace com.garravik
                 DataTable dt2 = _database.GetDataTable(strSql.ToString(), hashtable);
                 string lot_no = dt2.Rows[0]["lot_no"].ToString();
                 string vendor_id = dt2.Rows[0]["vendor_id"].ToString();
-                string locate_id2 = dt2.Rows[0]["locate_id"].ToString();
-                string order_id = dt2.Rows[0]["order_no"].ToString();
-                string weekly_order_no = dt2.Rows[0]["weekly_order_no"].ToString();
-                string type_id = dt2.Rows[0]["type_id"].ToString();
-                string buy_no = dt2.Rows[0]["buy_no"].ToString();
-                string se_date = dt2.Rows[0]["se_date"].ToString();
-                string snp_qty = dt2.Rows[0]["snp_qty"].ToString();
-                string plan_qty = dt2.Rows[0]["plan_qty"].ToString(); //计划数量
-                string group_no = dt2.Rows[0]["group_no"].ToString();
-                string factory_id = dt2.Rows[0]["factory_id"].ToString();
                 string qty = dt2.Rows[0]["qty"].ToString();
                 string p_Id = dt2.Rows[0]["part_id"].ToString();
                 //生成备份
-                hashtable = new Hashtable(1);
                 strSql.Remove(0, strSql.Length);
                 hashtable = new Hashtable(1);
                 // The backup must be queued before the UPDATE below. The batch runs in order, so
@@ -512,15 +483,12 @@ namespace com.garravik
         {
             Hashtable ht = new Hashtable(1);
             ht.Add("@orderNo", order);
-            StringBuilder strSql = new StringBuilder(1024);
-            strSql.Remove(0, strSql.Length);
             // Online counting: the sub-rows of the order with the quantity counted so far, sorted
             // by location name.
             string part = @" select s.chk_qty as mt_qty,l.locate_name as locate,p.part_no as part from g_Checking_listSub as s 
                                 left join sys_locate as l on s.locate_id = l.locate_id 
                                 left join sys_part as p on s.part_id = p.part_id where s.order_no = @orderNo order by l.locate_name";
-            strSql.Append(part);
-            return _database.GetDataTable(strSql.ToString(), ht);
+            return _database.GetDataTable(part, ht);
         }
         public string GetPartNote(string partID)
         {
@@ -599,13 +567,9 @@ namespace com.garravik
             Hashtable ht = new Hashtable(1);
             ht.Add("@boxNo", boxNo);
             string strSql = "select count(*) from sys_stock where carton_no = @boxNo";
-            StringBuilder strSqlSb = new StringBuilder(1024);
-            strSqlSb.Remove(0, strSqlSb.Length);
-            strSqlSb.Append(strSql);
-            int count = 0;
             // count(*) returns int, so the cast holds. A missing table or connection error
             // surfaces as an exception, not false.
-            count = (int)_database.GetScalar(strSqlSb.ToString(), ht);
+            int count = (int)_database.GetScalar(strSql, ht);
             if (count == 0)
                 return false;
             return true;
@@ -616,11 +580,8 @@ namespace com.garravik
             ht.Add("@orderNo", order);
             ht.Add("@locateID", locateID);
             string strSql = "select top 1 part_id from  g_Checking_listSub where order_no = @orderNo and locate_id = @locateID";
-            StringBuilder strSqlSb = new StringBuilder(1024);
-            strSqlSb.Remove(0, strSqlSb.Length);
-            strSqlSb.Append(strSql);
             // Throws when the order has no sub-row at that location.
-            return _database.GetScalar(strSqlSb.ToString(), ht).ToString();
+            return _database.GetScalar(strSql, ht).ToString();
         }
         /// <summary>
         /// 盘点过程，更换箱号（先核对下本订单的该箱号是否已经过账，如果已经过账修改过账库存，如果没有过账修改原始库存）
@@ -636,24 +597,17 @@ namespace com.garravik
             ht.Add("@hms", hms);
             //查明细表
             string strSql = " select * from g_Checking_listDetail where order_no = @orderNo and carton_no = @boxNo";
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(strSql);
             // Both lookups run before any write, so later branches act on the state as it was at
             // entry.
-            DataTable mt_dt = _database.GetDataTable(sb.ToString(), ht);
+            DataTable mt_dt = _database.GetDataTable(strSql, ht);
             strSql = " select * from g_Checking_listSub where  order_no = @orderNo and part_id = (select top 1 part_id from sys_stock where carton_no = @boxNo)";
-            sb.Remove(0, sb.Length);
-            sb.Append(strSql);
-            DataTable sub_dt = _database.GetDataTable(sb.ToString(), ht);
+            DataTable sub_dt = _database.GetDataTable(strSql, ht);
             if (sub_dt.Rows.Count == 0)//如果子数据不存在，创建子数据
             {
                 // New sub-row with card_no one higher than the order's current maximum, read as an
                 // int, e.g. max "12" gives "13". Stock qty is taken from sys_stock. This insert
                 // runs at once, apart from the batch below.
                 strSql = "declare @carNo varchar(50)  select @carNo = max(card_no) from g_Checking_listSub where order_no = @orderNo set @carNo = convert(varchar(50),(cast(@carNo as int)+1))    declare @partid varchar(50) select top 1 @partid = part_id from sys_stock where carton_no = @boxNo   declare @qty int select @qty = qty from sys_stock where carton_no = @boxNo   insert into g_Checking_listSub (order_no,card_no,locate_id,part_id,stock_qty) values (@orderNo,@carNo,@locate,@partid,@qty) ";
-                sb.Remove(0, sb.Length);
-                sb.Append(strSql);
                 _database.ExecuteSQL(strSql, ht);
             }
             if (mt_dt.Rows.Count == 0)//如果本箱号从未盘点过，新增一条记录
@@ -661,10 +615,8 @@ namespace com.garravik
                 // First count of this carton: copy its stock row into the detail with the
                 // location's warehouse, then move and enable the stock row.
                 strSql = " insert into g_Checking_listDetail (order_no,warehouse_id,locate_id,part_id,carton_no,stock_qty) select @orderNo as orderNo,(select warehouse_id from sys_locate as l where l.locate_id = @locate) as wareID,@locate as locateID,part_id,carton_no,qty  from sys_stock where carton_no = @boxNo   update sys_stock set enabled = 'Y',locate_id = @locate,update_userid = @userID,update_ymd = @ymd,update_hms =@hms where carton_no = @boxNo";
-                sb.Remove(0, sb.Length);
-                sb.Append(strSql);
                 List<string> reStrSql = new List<string>();
-                reStrSql.Add(sb.ToString());
+                reStrSql.Add(strSql);
                 List<Hashtable> reHt = new List<Hashtable>();
                 reHt.Add(ht);
                 return _database.ExecuteSQL(reStrSql, reHt);
@@ -675,10 +627,8 @@ namespace com.garravik
                 // sys_stock. Quantities are kept.
                 strSql = " update g_Checking_listDetail set locate_id = @locate,update_userid = @userID,update_ymd = @ymd,update_hms =@hms where order_no = @orderNo and carton_no = @boxNo  ";
                 strSql = strSql + " update sys_stock set enabled = 'Y',locate_id = @locate,update_userid = @userID,update_ymd = @ymd,update_hms =@hms where carton_no = @boxNo";
-                sb.Remove(0, sb.Length);
-                sb.Append(strSql);
                 List<string> reStrSql = new List<string>();
-                reStrSql.Add(sb.ToString());
+                reStrSql.Add(strSql);
                 List<Hashtable> reHt = new List<Hashtable>();
                 reHt.Add(ht);
                 return _database.ExecuteSQL(reStrSql, reHt);
@@ -698,11 +648,8 @@ namespace com.garravik
             // Creates a stock row with status 'E' and all three quantities set to the part's
             // default box quantity. If partNo is not in sys_part, no row is inserted.
             string strSql = "insert into sys_stock (part_id,carton_no,lot_no,qty,snp_qty,plan_qty,status,locate_id,factory_id) select part_id, @boxNo as boxNo,@lotNo as lotNo,default_box_qty,default_box_qty,default_box_qty,'E' as Status,@locate as locate,@factory as factory from sys_part where part_no = @partNo ";
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(strSql);
             List<string> reStrSql = new List<string>();
-            reStrSql.Add(sb.ToString());
+            reStrSql.Add(strSql);
             List<Hashtable> reHt = new List<Hashtable>();
             reHt.Add(ht);
             return _database.ExecuteSQL(reStrSql, reHt);

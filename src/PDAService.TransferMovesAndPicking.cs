@@ -20,13 +20,10 @@ namespace com.garravik
         {
 
             string sql = "select h.*,(select p.part_no from sys_part as p where p.part_id = h.part_id) as partNo,'未扫描' as isScan from g_allocate_ht_listDetail as h  where h.order_no = @order_no and enabled = 'Y' and type_code = 'S' order by h.part_id,h.carton_no";
-            StringBuilder sb = new StringBuilder(1024);
-            sb.Remove(0, sb.Length);
-            sb.Append(sql);
 
             Hashtable hash = new Hashtable(1);
             hash.Add("@order_no", orderNo ?? string.Empty);
-            return this._database.GetDataTable(sb.ToString(), hash);
+            return this._database.GetDataTable(sql, hash);
 
         }
 
@@ -67,11 +64,8 @@ namespace com.garravik
                 // i must go up once per row so that the next carton gets unique variable names.
                 i++;
             }
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             ArrayList stmList = new ArrayList();
-            stmList.Add(builderSearch.ToString());
+            stmList.Add(sql);
             return this._database.ExecuteSQL(stmList);
         }
 
@@ -115,12 +109,9 @@ namespace com.garravik
         public string GetLocateID(string locateName)
         {
             string sql = " select locate_id from sys_locate where locate_name = @locate_name";
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             Hashtable hash = new Hashtable(1);
             hash.Add("@locate_name", locateName ?? string.Empty);
-            object obj = this._database.GetScalar(builderSearch.ToString(), hash);
+            object obj = this._database.GetScalar(sql, hash);
             // Returns the first matching id, or an empty string when the name is unknown. Callers
             // must treat an empty string as not found.
             if (obj == null)
@@ -132,12 +123,9 @@ namespace com.garravik
         public string GetLocateType(string locateName)
         {
             string sql = " select locate_type from sys_locate where locate_name = @locate_name";
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             Hashtable hash = new Hashtable(1);
             hash.Add("@locate_name", locateName ?? string.Empty);
-            object obj = this._database.GetScalar(builderSearch.ToString(), hash);
+            object obj = this._database.GetScalar(sql, hash);
             // Returns an empty string when the name is unknown.
             if (obj == null)
                 return "";
@@ -185,12 +173,8 @@ namespace com.garravik
                 + "   ";
             }
 
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
-
             ArrayList stmList = new ArrayList();
-            stmList.Add(builderSearch.ToString());
+            stmList.Add(sql);
 
             return this._database.ExecuteSQL(stmList);
         }
@@ -219,12 +203,8 @@ namespace com.garravik
                 sql = sql + " insert into g_Checking_listSub (order_no,card_no,locate_id,part_id,stock_qty,chk_qty,diff_qty) values ( ";
                 sql = sql + " '" + QuoteSqlText(order) + "',@maxCard,"+FormatSqlNumber(locate)+",@part,@count,0,0 ) ";
             
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
-
             ArrayList stmList = new ArrayList();
-            stmList.Add(builderSearch.ToString());
+            stmList.Add(sql);
 
             return this._database.ExecuteSQL(stmList);
         }
@@ -341,18 +321,15 @@ namespace com.garravik
    
 
             DataTable dt = new DataTable();
-            StringBuilder strWhere = new StringBuilder();
             Hashtable cmdParms = new Hashtable(1);
 
             // A null group_no throws here. A blank one returns an empty table that has no columns.
-            if (!(group_no.ToString().Trim() == "" || group_no.ToString().Trim() == string.Empty))
+            if (!(group_no.Trim() == "" || group_no.Trim() == string.Empty))
             {
                 string sql = @"select carton_no from sys_stock where group_no=@group_no and enabled='Y' ";
     
-                strWhere.Append(sql) ;
-                 cmdParms = new Hashtable(1);
                 cmdParms.Add("@group_no", group_no );
-                return this._database.GetDataTable(strWhere.ToString(), cmdParms);
+                return this._database.GetDataTable(sql, cmdParms);
             }
             else
                 return dt;
@@ -630,11 +607,8 @@ namespace com.garravik
                 + " update sys_stock set locate_id = (select top 1 locate_id from sys_factory as f left join sys_warehouse as w on f.factory_id = w.factory_id left join  sys_locate as l on w.warehouse_id = l.warehouse_id where locate_type = 'GYS'and f.factory_id = "+FormatSqlNumber(list[3])+") where carton_no = '"+QuoteSqlText(item["BoxNo"])+"'"
                 + "   insert into sys_ht_stock (order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date,part_id,part_no,carton_no,lot_no,qty,snp_qty,plan_qty,status,iss_seq,group_no,locate_id,date_code,type,factory_id,prd_lot_no,ship_no,version_no) select  order_no,weekly_order_no,type_id,buy_no,vendor_id,se_date,part_id,part_no,carton_no,lot_no,qty,snp_qty,plan_qty,status,iss_seq,group_no,locate_id,date_code,type,"+FormatSqlNumber(list[3])+" as  factoryID,prd_lot_no,ship_no,version_no from sys_stock where carton_no = '"+QuoteSqlText(item["BoxNo"])+"'";
             }
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             ArrayList stmList = new ArrayList();
-            stmList.Add(builderSearch.ToString());
+            stmList.Add(sql);
             return this._database.ExecuteSQL(stmList);
         }
 
@@ -645,12 +619,9 @@ namespace com.garravik
         public void ChangeStatus(string orderNo)
         {
             string sql = "select leftTable.item_part_id ,leftTable.needCount,isnull(rightTable.allSum,0) as pickCount from (select temp.item_part_id,sum(od.qty*temp.item_count) as needCount from  (select  b.part_id,d.item_part_id,d.item_count from sys_bom as b left join sys_bom_detail as d on b.bom_id = d.bom_id where b.bom_type = '外发' and b.part_id in (select o.part_id from g_out_detail as o where order_no = @order_no)) as temp left join g_out_detail as od on od.part_id = temp.part_id where od.order_no = @order_no group by temp.item_part_id) as leftTable left join  (select ld.part_id,sum(qty) as allSum from g_allocate_ht_listMain as lm left join g_allocate_ht_listDetail as ld on lm.order_no = ld.order_no where  lm.ref_no = @order_no and lm.type_code = 'O' group by ld.part_id) as rightTable on leftTable.item_part_id = rightTable.part_id ";
-            StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             Hashtable hash = new Hashtable(1);
             hash.Add("@order_no", orderNo ?? string.Empty);
-            DataTable dt = this._database.GetDataTable(builderSearch.ToString(), hash);
+            DataTable dt = this._database.GetDataTable(sql, hash);
             bool isRight = false;
             foreach (DataRow item in dt.Rows)
             {

@@ -233,7 +233,6 @@ namespace com.garravik
             string file = GetUpdateFilePath(fileName);
             if (file == null || !System.IO.File.Exists(file))
                 return null;
-            System.IO.FileInfo fi = new System.IO.FileInfo(file);
             byte[] results = new byte[length];
             using (System.IO.StreamReader sr = new System.IO.StreamReader(file))
             {
