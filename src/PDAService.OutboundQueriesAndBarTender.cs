@@ -100,19 +100,19 @@ namespace com.garravik
             sql = " select status from g_out_detail where order_no = '" + SqlText(outOrderNo) + "'";
             outTable.Clear();
             outTable = _database.GetDataTable(sql);
-            // This flag is true when any line is still open, so "!finish" means every detail line
-            // has status '2'. If the query returns no rows, the order is also treated as finished.
-            bool finish = false;
+            // unfinished is true when any line is still open; while it stays false, every detail
+            // line has status '2'. If the query returns no rows, the order is also treated as finished.
+            bool unfinished = false;
             foreach (DataRow row in outTable.Rows)
             {
                 if (!row[0].ToString().Equals("2"))
                 {
-                    finish = true;
+                    unfinished = true;
                     break;
                 }
             }
             //完成
-            if (!finish)
+            if (!unfinished)
             {
                 // The order matters here. The history rows are copied from sys_stock before the
                 // cartons are deleted; if the two statements were swapped, nothing would be left

@@ -105,7 +105,7 @@ namespace com.garravik
                 return arrRes;
             }
                     //[8] 需接收 // [9]:已接收 // [10]:剩余 [7]分运单下所有件是否已到
-                    int allReceiveSql; bool isReceiveAllByBLNumberNo; int allReceiveNum; int alredyReceiveNum; int residueReceiveNum;
+                    int receiveInfo; bool isReceiveAllByBLNumberNo; int allReceiveNum; int alredyReceiveNum; int residueReceiveNum;
 
 #endregion
             //[1]分运单号
@@ -138,13 +138,13 @@ namespace com.garravik
             isReceiveAllByBLNumberNo = IsReceiveAllByBLNumberNo(blNumber); //分运单下所有件是否已到
             // When strBLNumbers is null or empty, only the waybill found for this case is counted.
             // Otherwise the whole list the terminal has built up is counted.
-            allReceiveSql = GetReceiveInfoByBLNumbers(string.IsNullOrEmpty(strBLNumbers) ? blNumber : strBLNumbers);
+            receiveInfo = GetReceiveInfoByBLNumbers(string.IsNullOrEmpty(strBLNumbers) ? blNumber : strBLNumbers);
             // The count is packed into one int: the high 16 bits hold the number to receive and
             // the low 16 bits hold the number already received. For example, 0x00050003 gives 5 to
             // receive and 3 received, which leaves 2. A total above 0x7FFF sets the sign bit, and
             // >> then sign-extends into a negative total.
-            allReceiveNum = allReceiveSql >> 16;
-            alredyReceiveNum = allReceiveSql & 0xffff;
+            allReceiveNum = receiveInfo >> 16;
+            alredyReceiveNum = receiveInfo & 0xffff;
             residueReceiveNum = allReceiveNum - alredyReceiveNum;
             arrRes[7] = isReceiveAllByBLNumberNo;
             arrRes[8] = allReceiveNum;
@@ -173,12 +173,12 @@ namespace com.garravik
             arrRes[1] = IsReceiveAllByBLNumberNo(BLNumber); //[1]:分运单下所有件是否已到
             // When strBLNumbers is null or empty, the counts cover only the scanned BLNumber.
             // Otherwise they cover the whole list passed in.
-            int allReceiveSql = GetReceiveInfoByBLNumbers(string.IsNullOrEmpty(strBLNumbers) ? BLNumber : strBLNumbers);
+            int receiveInfo = GetReceiveInfoByBLNumbers(string.IsNullOrEmpty(strBLNumbers) ? BLNumber : strBLNumbers);
             // This uses the same packed layout as AbroadGoodsReceiveAll: high 16 bits are the
             // number to receive, low 16 bits the number received. For example, 0x000A0004 gives
             // 10, 4 and 6 remaining.
-            int allReceiveNum = allReceiveSql >> 16;
-            int alredyReceiveNum = allReceiveSql & 0xffff;
+            int allReceiveNum = receiveInfo >> 16;
+            int alredyReceiveNum = receiveInfo & 0xffff;
             int residueReceiveNum = allReceiveNum - alredyReceiveNum;
             arrRes[2] = allReceiveNum; //[2]:需接收
             arrRes[3] = alredyReceiveNum; //[3]:已接收

@@ -50,8 +50,8 @@ namespace com.garravik
             {
                 string part_id = dr["part_id"].ToString();
                 string part_no = dr["part_no"].ToString();
-                string Lot_no = dr["lot_no"].ToString();
-                string Qty = dr["qty"].ToString();
+                string scan_lot_no = dr["lot_no"].ToString();
+                string scan_qty = dr["qty"].ToString();
                 string locate_no = dr["locate_no"].ToString();
                 string cart_no = dr["carton_no"].ToString();
                 strSql.Remove(0, strSql.Length);
@@ -75,8 +75,8 @@ namespace com.garravik
                 dbHt.Add("@carton_no", cart_no);
                 dbHt.Add("@part_id", part_id);
                 dbHt.Add("@part_no", part_no);
-                dbHt.Add("@lot_no", Lot_no);
-                dbHt.Add("@qty", Qty);
+                dbHt.Add("@lot_no", scan_lot_no);
+                dbHt.Add("@qty", scan_qty);
                 dbHt.Add("@locate_no", locate_no);
                 // The NcCart_Storage procedure is queued with the header and detail inserts, so it
                 // commits or fails together with them.
@@ -146,7 +146,7 @@ namespace com.garravik
             }
             // The location's locate_type becomes the header's type_code, so the order type follows
             // the scanned location.
-            string LocateNo = tmpDT.Rows[0]["locate_type"].ToString();//库位类型
+            string locateType = tmpDT.Rows[0]["locate_type"].ToString();//库位类型
             strSql.Remove(0, strSql.Length);
             strSql.Append("EXEC sys_create_orderno 'sn11','SX','' ");
             tmpDT = _database.GetDataTable(strSql.ToString());
@@ -161,7 +161,7 @@ namespace com.garravik
             strSql.Append(" VALUES(@order_no,@locate_type,newid())");
             hashtable = new Hashtable(1);
             hashtable.Add("@order_no", orderNo);
-            hashtable.Add("@locate_type", LocateNo);
+            hashtable.Add("@locate_type", locateType);
             sufSql.Add(strSql.ToString());
             sufHt.Add(hashtable);
             //遍历装配入库信息
@@ -456,10 +456,10 @@ namespace com.garravik
             // location is not on a count sub-row of this order. int.Parse throws if locate_id is
             // not numeric.
             strSql.Append("select locate_id from g_Checking_listSub where order_no = @orderNo and locate_id = (select top 1 locate_id from sys_locate where locate_name = @value)");
-            object count = _database.GetScalar(strSql.ToString(),ht);
-            if (count == null || int.Parse(count.ToString()) == 0)
+            object locateId = _database.GetScalar(strSql.ToString(),ht);
+            if (locateId == null || int.Parse(locateId.ToString()) == 0)
                 return 0;
-            return int.Parse(count.ToString());
+            return int.Parse(locateId.ToString());
         }
         /// <summary>
         /// 根据货位ID取得盘点明细   线下盘点
@@ -485,10 +485,10 @@ namespace com.garravik
             ht.Add("@orderNo", order);
             // Online counting: the sub-rows of the order with the quantity counted so far, sorted
             // by location name.
-            string part = @" select s.chk_qty as mt_qty,l.locate_name as locate,p.part_no as part from g_Checking_listSub as s 
+            string sql = @" select s.chk_qty as mt_qty,l.locate_name as locate,p.part_no as part from g_Checking_listSub as s 
                                 left join sys_locate as l on s.locate_id = l.locate_id 
                                 left join sys_part as p on s.part_id = p.part_id where s.order_no = @orderNo order by l.locate_name";
-            return _database.GetDataTable(part, ht);
+            return _database.GetDataTable(sql, ht);
         }
         public string GetPartNote(string partID)
         {

@@ -622,20 +622,20 @@ namespace com.garravik
             Hashtable hash = new Hashtable(1);
             hash.Add("@order_no", orderNo ?? string.Empty);
             DataTable dt = this._database.GetDataTable(sql, hash);
-            bool isRight = false;
+            bool isShort = false;
             foreach (DataRow item in dt.Rows)
             {
                 // This uses the same need and picked calculation as GetPickData. The order stays
                 // open while any component is still short. A NULL needCount makes int.Parse throw.
                 if (int.Parse(item["pickCount"].ToString()) < int.Parse(item["needCount"].ToString()))
                 {
-                    isRight = true;
+                    isShort = true;
                     break;
                 }
             }
             // All detail lines are marked complete only when no component is short. An order whose
             // BOM gives no components is therefore also closed.
-            if (!isRight)
+            if (!isShort)
             {
                 // This statement is concatenated rather than parameterised, so the apostrophes are
                 // doubled by hand.
