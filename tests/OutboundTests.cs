@@ -6,8 +6,9 @@ using Xunit;
 
 namespace PDAService.Tests
 {
-    // Jobs 22 and 26-30 (data: Data/outbound.sql, factory 93). The procedure-backed methods of jobs
-    // 22-25 are tested in ProcedureTests.cs.
+    // Location checks, outsourcing picking, outbound, production finish, sales and stock queries
+    // (data: Data/outbound.sql, factory 93). The methods backed by stored procedures are tested in
+    // ProcedureTests.cs.
     static class Ob
     {
         public static com.garravik.PDAService Service() => new com.garravik.PDAService();
