@@ -276,8 +276,7 @@ namespace com.garravik
             // The left join on sys_locate behaves as an inner join, because the locate_type filter
             // drops cartons that have no location.
             builder.Append(" from sys_locate as l where l.locate_id = s.locate_id) as locateName,*,(select default_box_qty from sys_part as p where s.part_id = p.part_id) as defaultBoxQty from sys_stock as s left join sys_locate as l on s.locate_id = l.locate_id where s.carton_no = @boxno   and  l.locate_type in ('A','B','C','P','R')");//查询箱批
-            DataTable table = _database.GetDataTable(builder.ToString(), htb);
-            return table;
+            return _database.GetDataTable(builder.ToString(), htb);
         }
 
         /// <summary>

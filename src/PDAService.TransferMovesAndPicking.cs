@@ -484,11 +484,9 @@ namespace com.garravik
             string sql = "  select '' as locateName,'' as lotNo,leftTable.item_part_id ,(select p.part_no from sys_part as p where p.part_id = leftTable.item_part_id) as partNo,leftTable.needCount,isnull(rightTable.allSum,0) as pickCount, (leftTable.needCount - isnull(rightTable.allSum,0)) as diffCount from (select temp.item_part_id,sum(od.qty*temp.item_count) as needCount from  (select  b.part_id,d.item_part_id,d.item_count from sys_bom as b left join sys_bom_detail as d on b.bom_id = d.bom_id where b.bom_type = '外发' and b.part_id in (select o.part_id from g_out_detail as o where order_no = @order_no)) as temp left join g_out_detail as od on od.part_id = temp.part_id where od.order_no = @order_no group by temp.item_part_id) as leftTable left join (select ld.part_id,sum(qty) as allSum from g_allocate_ht_listMain as lm left join g_allocate_ht_listDetail as ld on lm.order_no = ld.order_no where lm.ref_no = @order_no and lm.type_code = 'O' group by ld.part_id) as rightTable on leftTable.item_part_id = rightTable.part_id";
 
             StringBuilder builderSearch = new StringBuilder(1024);
-            builderSearch.Remove(0, builderSearch.Length);
-            builderSearch.Append(sql);
             Hashtable hash = new Hashtable(1);
             hash.Add("@order_no", OutOrder ?? string.Empty);
-            DataTable dt = this._database.GetDataTable(builderSearch.ToString(), hash);
+            DataTable dt = this._database.GetDataTable(sql, hash);
             int i = 0;
             // For each component, this suggests the location holding its lowest lot number. It
             // looks among A, B, C, P and R locations of the factory that hold that part. When
